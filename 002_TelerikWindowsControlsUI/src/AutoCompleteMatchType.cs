@@ -1,0 +1,9 @@
+namespace Telerik.Windows.Controls.UI
+{
+    internal enum AutoCompleteMatchType
+    {
+        Exact,
+        StartsWith,
+        Contains
+    }
+}

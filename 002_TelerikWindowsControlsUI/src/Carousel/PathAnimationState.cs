@@ -1,0 +1,9 @@
+namespace Telerik.Windows.Controls.UI.Carousel
+{
+    internal enum PathAnimationState
+    {
+        NotStarted,
+        Started,
+        Finished
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telerik.Windows.Controls.UI
+{
+    public enum ColumnsWidthMode
+    {
+        None,
+        Auto,
+        Fill,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Telerik.Windows.Controls.UI
+{
+    public enum EditorActivationMode
+    {
+        Always,
+        CurrentRecord,
+        CurrentCell,
+        OnDemand
+    }
+}

@@ -1,0 +1,8 @@
+namespace Telerik.Windows.Controls.UI
+{
+    public enum GroupingEventAction
+    {
+        Place,
+        Remove
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telerik.Windows.Controls.UI
+{
+    public interface IContainerItem
+    {
+        bool IsExpanded { get; set; }
+    }
+}

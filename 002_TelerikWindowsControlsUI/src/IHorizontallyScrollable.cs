@@ -1,0 +1,7 @@
+namespace Telerik.Windows.Controls.UI
+{
+    internal interface IHorizontallyScrollable
+    {
+        void SetHorizontalScrollOffset(double newHorizontalOffset);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telerik.Windows.Controls.UI
+{
+    public enum SortingState
+    {
+        Ascending,
+        Descending,
+        None
+    }
+}

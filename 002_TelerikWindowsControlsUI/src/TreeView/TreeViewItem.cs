@@ -1,0 +1,8 @@
+namespace Telerik.Windows.Controls.UI.TreeView
+{
+    internal class TreeViewItem
+    {
+        public TreeViewItem()
+        { }
+    }
+}
