@@ -13,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Automation.Peers;
 
-using Telerik.Windows.Data;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.Core.Data;
 

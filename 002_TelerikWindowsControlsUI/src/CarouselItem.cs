@@ -10,8 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Telerik.Windows;
-using Telerik.Windows.Controls.Resizing;
-using Telerik.Windows.Controls.UI.DockControl;
 
 namespace Telerik.Windows.Controls.UI
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Windows;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 namespace Telerik.Windows.Controls.UI
 {
     /// <summary>

@@ -17,19 +17,11 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.Core.Data;
-using Telerik.Windows.Controls.Primitives;
 using System.Collections.Generic;
-using Telerik.Windows.Diagnostics;
 using System.Windows.Markup;
-using Telerik.Windows.Controls.ScrollBar;
 using System.Windows.Media.Animation;
-using Telerik.Windows.Controls.Navigation;
-using Telerik.Windows.Controls.Data.PropertyGrid;
-using Telerik.Windows.Input;
-using Telerik.Windows.Controls.Data.ValidationSummary;
 
 namespace Telerik.Windows.Controls.UI
 {
@@ -129,7 +121,7 @@ namespace Telerik.Windows.Controls.UI
                     new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
                 // Subscribing through the interface works for any collection type that raises
                 // change notifications, whatever its concrete class.
-                INotifyCollectionChanged collection = this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
+                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
                 collection.CollectionChanged +=
                     new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
             }
@@ -163,7 +155,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged -=
                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
-                INotifyCollectionChanged collection = this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
+                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
                 collection.CollectionChanged -=
                     new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
             }

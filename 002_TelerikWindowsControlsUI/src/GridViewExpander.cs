@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Core;
-using Telerik.Windows.Controls.Data.ItemsControl;
 using System.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Controls.UI

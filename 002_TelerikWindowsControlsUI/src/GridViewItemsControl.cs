@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using Telerik.Windows.Controls.Core.Data;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.UI.GridView;
+using Telerik.Windows.Controls.UI.Cells;
 using System.Collections.Specialized;
 using System.Windows.Input;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Windows;
 using Telerik.Windows.Controls.UI.GridView.Rows;
 using Telerik.Windows.Controls.UI.Rows;
 using Telerik.Windows.Controls.UI.GridView;
-using Telerik.Windows.Controls.UI.Utilities;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.Core.Data;
 using System.Windows.Controls;
@@ -26,7 +25,7 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         public override ActionOnLostFocus ActionOnLostFocus
         {
-            get { return ActionOnLostFocus.CommitAndRadGridViewExit; }
+            get { return ActionOnLostFocus.CommitEdit; }
         }
 
         static GridViewNewRow()

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls.UI.GridView.Rows;
 using Telerik.Windows.Controls.UI.Rows;
-using Telerik.Windows.Controls.UI.Utilities;
 using Telerik.Windows.Controls.UI.Cells;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.Core.Data;

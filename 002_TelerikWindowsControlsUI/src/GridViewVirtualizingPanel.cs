@@ -348,7 +348,7 @@ namespace Telerik.Windows.Controls.UI
                         {
                             currentGroup.IsExpanded = true;
                         }
-                        rec = this.GetVisualIndex(currentGroup.Records, dataRecord, currentLevel + 1);
+                        rec = this.GetVisualIndex((IList)currentGroup.Records, dataRecord, currentLevel + 1);
                         index.First += rec.First;
                     }
                     else
@@ -440,7 +440,7 @@ namespace Telerik.Windows.Controls.UI
             if (args.Source is GridViewExpanderRow)
             {
                 expanderRow = (GridViewExpanderRow)args.Source;
-                itemIndex = this.ItemContainerGenerator.IndexFromContainer(expanderRow);
+                itemIndex = ((ItemContainerGenerator)this.ItemContainerGenerator).IndexFromContainer(expanderRow);
             }
             else
             {

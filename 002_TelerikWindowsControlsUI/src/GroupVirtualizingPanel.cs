@@ -1,4 +1,3 @@
-using Telerik.Windows.Controls.Data;
 using Telerik.Windows.Controls.Core;
 using System.Windows;
 using System.Windows.Controls;

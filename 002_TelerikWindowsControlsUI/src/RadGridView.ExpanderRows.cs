@@ -17,6 +17,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Core;
 using Telerik.Windows.Controls.Core.Data;
+using Telerik.Windows.Controls.UI.Cells;
 
 namespace Telerik.Windows.Controls.UI
 {

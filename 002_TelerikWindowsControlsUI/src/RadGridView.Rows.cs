@@ -77,7 +77,7 @@ namespace Telerik.Windows.Controls.UI
         {
             get
             {
-                return ValidationMode.PropertyChanged;
+                return ValidationMode.Cell;
             }
         }
 

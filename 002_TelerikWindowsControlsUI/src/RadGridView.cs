@@ -243,12 +243,11 @@ namespace Telerik.Windows.Controls.UI
 
         /// <summary>
         /// Gets or sets the <see cref="Telerik.Windows.Controls.Core.ActionOnLostFocus"/> of the grid.
-        /// <para>If set to ActionOnLostFocus.CommitAndExit, when a cell loses focus,
+        /// <para>If set to ActionOnLostFocus.CommitEdit, when a cell loses focus,
         /// its data item property will be committed to the underlying data item and the cell will exit edit mode.</para>
-        /// <para>If set to ActionOnLostFocus.CommitAndStayInEditMode, when a cell loses focus,
-        /// its data item property will be committed to the underlying data item and the cell will stay in edit mode.</para>
-        /// <para>If set to ActionOnLostFocus.Cancel, when a cell loses focus, its data item property
+        /// <para>If set to ActionOnLostFocus.CancelEdit, when a cell loses focus, its data item property
         /// will <b>NOT</b> be committed to the underlying data item and the cell will exit edit mode.</para>
+        /// <para>If set to ActionOnLostFocus.None, nothing is done with the edit when a cell loses focus.</para>
         /// </summary>
         public ActionOnLostFocus ActionOnLostFocus
         {

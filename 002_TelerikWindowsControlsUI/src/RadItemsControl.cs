@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Core.Data;
-using Telerik.Windows.Data;
 using System.ComponentModel;
 using Telerik.Windows.Controls.UI.GridView;
-using Telerik.Windows.Controls.Core.Data.EntityFramework;
 using System.Data;
 using Telerik.Windows.Controls.Core.Data.Grouping;
 

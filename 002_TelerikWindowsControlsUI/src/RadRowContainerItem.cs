@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.Core.Data;
 using System.Collections;
-using Telerik.Windows.Data;
 
 namespace Telerik.Windows.Controls.UI
 {

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Markup;
 using Telerik.Windows.Controls.Core;
-using Telerik.Windows.Controls.Core.Detection;
 using System.Globalization;
 
 namespace Telerik.Windows.Controls.UI

@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Xml;
 using Telerik.Windows.Controls.Core.Data.Grouping;
-using Telerik.Windows.Controls.GridView;
 
 namespace Telerik.Windows.Controls.Core.Data
 {

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using Telerik.Windows.Controls.Core;
-using Telerik.Windows.Data;
-using Telerik.Windows.Controls.Data;
 namespace Telerik.Windows.Controls.UI.Carousel
 {
     public class ControlPointComparer : IComparer<ControlPoint>

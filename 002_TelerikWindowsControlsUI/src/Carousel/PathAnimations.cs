@@ -184,5 +184,10 @@ namespace Telerik.Windows.Controls.UI.Carousel
 
             amount = increaseBy;
         }
+
+        public override void Reverse()
+        {
+            throw new NotSupportedException();
+        }
     }
 }

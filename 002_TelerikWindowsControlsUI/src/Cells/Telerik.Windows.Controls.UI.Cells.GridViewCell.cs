@@ -342,7 +342,7 @@ namespace Telerik.Windows.Controls.UI.Cells {
                     this.IsInEditMode = false;
                     this.suppressEditCancellingEvent = false;
 
-                    if( this.ParentRow.ValidationMode == Core.ValidationMode.CellLostFocus ) {
+                    if( this.ParentRow.ValidationMode == Core.ValidationMode.Cell ) {
                         this.RaiseEventEditEnded();
                     }
                 }
@@ -444,10 +444,10 @@ namespace Telerik.Windows.Controls.UI.Cells {
             switch( this.ParentGrid.RowInEditMode.ActionOnLostFocus ) {
                 case ActionOnLostFocus.None:
                     break;
-                case ActionOnLostFocus.Commit:
+                case ActionOnLostFocus.CommitEdit:
                     this.TryCommitPreviousEdit();
                     break;
-                case ActionOnLostFocus.Cancel:
+                case ActionOnLostFocus.CancelEdit:
                     this.TryCancelPreviousEdit();
                     break;
             }
@@ -458,7 +458,7 @@ namespace Telerik.Windows.Controls.UI.Cells {
 
             this.CommitEditedCell();
 
-            if( validationMode == Core.ValidationMode.RowLostFocus )
+            if( validationMode == Core.ValidationMode.Row )
                 this.CommitEditedRow();
         }
 
@@ -611,14 +611,14 @@ namespace Telerik.Windows.Controls.UI.Cells {
 
             if( fieldArgs.ValidationResult == null || fieldArgs.ValidationResult.IsValid ) {
                 switch( this.ParentRow.ValidationMode ) {
-                    case Core.ValidationMode.CellLostFocus:
+                    case Core.ValidationMode.Cell:
                         fieldArgs.RoutedEvent = GridViewCell.ValidationPassedEvent;
                         this.RaiseEvent( fieldArgs );
                         if( fieldArgs.ValidationResult == null || fieldArgs.ValidationResult.IsValid ) {
                             return true;
                         }
                         break;
-                    case Core.ValidationMode.RowLostFocus:
+                    case Core.ValidationMode.Row:
                         return true;
                     default:
                         break;
@@ -637,7 +637,7 @@ namespace Telerik.Windows.Controls.UI.Cells {
                 if( this.ParentRow == null )
                     return;
 
-                if( this.ParentRow.ValidationMode == Core.ValidationMode.CellLostFocus ) {
+                if( this.ParentRow.ValidationMode == Core.ValidationMode.Cell ) {
                     fieldArgs.RoutedEvent = GridViewCell.EditCommittedEvent;
                     this.RaiseEvent( fieldArgs );
                 }

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Xml;
+using Telerik.Windows.Controls.Core.Data;
+using Xunit;
+
+namespace Controls.Tests
+{
+    public class TableDefinitionTests
+    {
+        private class Definition : TableDefinition
+        {
+            public Definition(object dataSource)
+            {
+                this.AutoGenerateFieldDescriptors = false;
+                this.DataSource = dataSource;
+            }
+
+            public override IList<IFieldDescriptor> CreateFieldDescriptors()
+            {
+                return new List<IFieldDescriptor>();
+            }
+
+            public override IDataFieldDescriptor CreateDataFieldDescriptor()
+            {
+                return null;
+            }
+
+            protected override TableDefinition CreateChildTableDefinition()
+            {
+                return new Definition(null);
+            }
+        }
+
+        public class Person
+        {
+            public string Name { get; set; }
+            public int Age { get; set; }
+        }
+
+        private static string[] Names(TableDefinition definition)
+        {
+            return definition.Properties.Cast<PropertyDescriptor>().Select(p => p.Name).ToArray();
+        }
+
+        [Fact]
+        public void BoundSourceGivesItemTypeAndProperties()
+        {
+            var objects = new Definition(new List<Person> { new Person { Name = "Ann", Age = 3 } });
+            Assert.Equal(typeof(Person), objects.ItemType);
+            Assert.Equal(new[] { "Name", "Age" }, Names(objects));
+
+            var table = new DataTable("People");
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("City", typeof(string));
+            table.Rows.Add(1, "Oslo");
+            var rows = new Definition(table);
+            Assert.Equal(typeof(DataRow), rows.ItemType);
+            Assert.Equal(new[] { "Id", "City" }, Names(rows));
+
+            var view = new Definition(table.DefaultView);
+            Assert.Equal(typeof(DataRowView), view.ItemType);
+            Assert.Equal(new[] { "Id", "City" }, Names(view));
+            Assert.Empty(new Definition(new DataView()).Properties);
+
+            var document = new XmlDocument();
+            document.LoadXml("<people><person><name>Ann</name><age>3</age></person></people>");
+            var nodes = new Definition(document.DocumentElement.ChildNodes);
+            Assert.Equal(typeof(XmlNode), nodes.ItemType);
+            Assert.Equal(new[] { "name", "age" }, Names(nodes));
+            Assert.IsType<XmlNodePropertyDescriptor>(nodes.Properties[0]);
+
+            var set = new Definition(new DataSet());
+            Assert.Null(set.ItemType);
+            Assert.Empty(set.Properties);
+        }
+    }
+}
