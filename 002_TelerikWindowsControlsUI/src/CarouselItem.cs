@@ -52,10 +52,14 @@ namespace Telerik.Windows.Controls.UI
         #region Overrides
 
         /// <summary>
-        /// Called when mouse was pressed.
+        /// Called when mouse was pressed. An item added through Items has no Record and so no
+        /// selection to ask, so a left press selects the item itself.
         /// </summary>
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
         {
+            if (this.Record == null && Mouse.LeftButton == MouseButtonState.Pressed)
+                this.IsSelected = true;
+
             base.OnPreviewMouseDown(e);
         }
 

@@ -336,13 +336,13 @@ namespace Telerik.Windows.Controls.UI
         }
 
         /// <summary>
-        /// When there are more items than one page, schedules a forward move of ItemsPerPage so the
-        /// empty path fills once layout runs.
+        /// Caps the page at the item count and schedules a forward move of that many items, so the
+        /// empty path fills once layout runs even when there are fewer items than ItemsPerPage.
         /// </summary>
         private void RadCarouselPanel_Loaded(object sender, RoutedEventArgs e)
         {
-            if (GetChildrenCount() > ItemsPerPage)
-                FillPathWithItems();
+            PenalizeInternalItemsPerPageIfNotInRange(GetChildrenCount());
+            FillPathWithItems();
         }
 
         /// <summary>
@@ -808,7 +808,7 @@ namespace Telerik.Windows.Controls.UI
                 return;
 
             InternalMoveBy(clampedDisplacement);
-            UpdateScrollInfo(displacement);
+            UpdateScrollInfo(clampedDisplacement);
         }
 
         /// <summary>
@@ -1101,20 +1101,21 @@ namespace Telerik.Windows.Controls.UI
         }
 
         /// <summary>
-        /// The step size includes any shortfall below the old value. Example: old value 5, 3 items
-        /// visible and new value 7 give a shortfall of 2 and an increase of 7 - 5 + 2 = 4.
+        /// The step size includes any shortfall below the old value, and the new value is capped at
+        /// the item count like the old one. Example: old value 5, 3 items visible and new value 7
+        /// give a shortfall of 2 and an increase of 7 - 5 + 2 = 4.
         /// </summary>
         private static void OnItemsPerPageChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             RadCarouselPanel panel = sender as RadCarouselPanel;
-            int newValue = (int)e.NewValue;
             int oldValue = panel.internalItemsPerPage;
             int currentlyVisibleItemsCount = 0;
             List<ChildIndexPair> currentlyVisibleItems = panel.GetAllVisibleItems();
             if (currentlyVisibleItems.Count < panel.internalItemsPerPage)
                 currentlyVisibleItemsCount = panel.internalItemsPerPage - currentlyVisibleItems.Count;
 
-            panel.internalItemsPerPage = newValue;
+            panel.PenalizeInternalItemsPerPageIfNotInRange(panel.GetChildrenCount());
+            int newValue = panel.internalItemsPerPage;
 
             if (!panel.HasVisibleChildren && currentlyVisibleItems.Count > 0)
                 return;
@@ -1131,21 +1132,22 @@ namespace Telerik.Windows.Controls.UI
         }
 
         /// <summary>
-        /// Only runs on an empty path and prefers bringing items in from after the range; if fewer
-        /// than a page lies on either side, nothing is scheduled.
+        /// Only runs on an empty path with a page of at least one item (internalItemsPerPage, the
+        /// page capped at the item count) and prefers bringing items in from after the range; if
+        /// fewer than a page lies on either side, nothing is scheduled.
         /// </summary>
         private void FillPathWithItems()
         {
-            if (HasVisibleChildren)
+            if (HasVisibleChildren || internalItemsPerPage == 0)
                 return;
 
             int itemsAfter = GetItemCountAfter();
             int itemsBefore = GetItemCountBefore();
 
-            if (itemsAfter > ItemsPerPage)
-                ScheduleNewAnimation(new ItemMovementAnimation(ItemsPerPage));
-            else if (itemsBefore > ItemsPerPage)
-                ScheduleNewAnimation(new ItemMovementAnimation(-ItemsPerPage));
+            if (itemsAfter >= internalItemsPerPage)
+                ScheduleNewAnimation(new ItemMovementAnimation(internalItemsPerPage));
+            else if (itemsBefore >= internalItemsPerPage)
+                ScheduleNewAnimation(new ItemMovementAnimation(-internalItemsPerPage));
         }
 
         private bool IsAnimatingOrAboutToAnimate()
@@ -1209,9 +1211,39 @@ namespace Telerik.Windows.Controls.UI
                 return this.InternalChildren[itemIndex];
         }
 
+        /// <summary>
+        /// Drops every container, since after a change the generator's containers no longer match
+        /// InternalChildren. A full page keeps its first index, moved back when the range would run
+        /// past the last item, and is placed straight on the slots; otherwise the path is emptied
+        /// and filled again from the first item.
+        /// </summary>
         protected override void OnItemsChanged(object sender, ItemsChangedEventArgs args)
         {
             base.OnItemsChanged(sender, args);
+
+            FinishRunningAndStopPendingAnimations();
+            ItemContainerGenerator.RemoveAll();
+            RemoveInternalChildRange(0, InternalChildren.Count);
+            PenalizeInternalItemsPerPageIfNotInRange(GetChildrenCount());
+
+            if (HasVisibleChildren && internalItemsPerPage == ItemsPerPage)
+            {
+                int firstIndex = Math.Min(firstVisibleItemIndex, GetChildrenCount() - ItemsPerPage);
+                UpdateScrollInfo(firstIndex - firstVisibleItemIndex);
+                firstVisibleItemIndex = firstIndex;
+                lastVisibleItemIndex = firstIndex + ItemsPerPage - 1;
+                GenerateChildrenWithItemContainerGenerator();
+                ReArrangeItemsOnPath();
+            }
+            else
+            {
+                UpdateScrollInfo(-(int)scrollOffset.X);
+                firstVisibleItemIndex = -1;
+                lastVisibleItemIndex = -1;
+                FillPathWithItems();
+            }
+
+            Invalidate();
         }
 
         /// <summary>

@@ -22,8 +22,8 @@ namespace Telerik.Windows.Controls.UI
         public static readonly DependencyProperty AutoCompleteModeProperty = DependencyProperty.Register("AutoCompleteMode", typeof(AutoCompleteMode), typeof(RadComboBox), new UIPropertyMetadata(AutoCompleteMode.SingleAutoComplete));
         public static readonly DependencyProperty IsAutoCompleteLimitToListProperty = DependencyProperty.Register("IsAutoCompleteLimitToList", typeof(bool), typeof(RadComboBox), new UIPropertyMetadata(false));
         public static readonly DependencyProperty FilterModeProperty = DependencyProperty.Register("FilterMode", typeof(FilterMode), typeof(RadComboBox), new UIPropertyMetadata(FilterMode.StartsWith));
-        public static readonly DependencyProperty AutoCompleteSeparatorsProperty = DependencyProperty.Register("AutoCompleteSeparators", typeof(ICollection<char>), typeof(RadComboBox), new UIPropertyMetadata(new List<char>(new char[] { ';', ',' })));
-        public static readonly DependencyProperty ExternalAutoCompleteSourceProperty = DependencyProperty.Register("ExternalAutocompleteSource", typeof(IList<string>), typeof(RadComboBox), new UIPropertyMetadata(new List<string>(8)));
+        public static readonly DependencyProperty AutoCompleteSeparatorsProperty = DependencyProperty.Register("AutoCompleteSeparators", typeof(ICollection<char>), typeof(RadComboBox), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ExternalAutoCompleteSourceProperty = DependencyProperty.Register("ExternalAutoCompleteSource", typeof(IList<string>), typeof(RadComboBox), new UIPropertyMetadata(null));
         public static readonly DependencyProperty AutoCompleteSourceProperty = DependencyProperty.Register("AutoCompleteSource", typeof(AutoCompleteSources), typeof(RadComboBox), new UIPropertyMetadata(AutoCompleteSources.Items));
 
         static RadComboBox()
@@ -33,11 +33,13 @@ namespace Telerik.Windows.Controls.UI
 
         public RadComboBox()
         {
+            this.SetValue(AutoCompleteSeparatorsProperty, new List<char>(new char[] { ';', ',' }));
+            this.SetValue(ExternalAutoCompleteSourceProperty, new List<string>(8));
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
-            if (this.IsEditable)
+            if (this.IsEditable && this.textBox != null)
             {
                 if (this.autoCompleting)
                 {

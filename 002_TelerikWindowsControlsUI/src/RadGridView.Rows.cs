@@ -238,7 +238,7 @@ namespace Telerik.Windows.Controls.UI
             if (e.LeftButton == MouseButtonState.Pressed)
                 if (IsSelectable())
                 { 
-                    if (Record.RecordManager.Selection.MultipleSelect)
+                    if (Record != null && Record.RecordManager.Selection.MultipleSelect)
                     {
                         Record.RecordManager.Selection.MouseDown(this.Record, ModifierKeys.Shift);
                         Record.RecordManager.Selection.MouseUp(this.Record);
