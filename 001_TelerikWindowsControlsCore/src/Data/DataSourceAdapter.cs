@@ -105,6 +105,7 @@ namespace Telerik.Windows.Controls.Core.Data
 
             this.OnDataSourceChanged(new DataSourceChangedEventArgs(DataSourceChangedAction.Unset));
             this.enumerableData = null;
+            this.dataSource = null;
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]

@@ -92,7 +92,7 @@ namespace Telerik.Windows.Controls.Core.Data
             GroupRecord group = new GroupRecord();
             group.RecordManager = this.RecordManager;
             group.Level = this.Level;
-            group.Name = Convert.ToString(this.Key, CultureInfo.CurrentCulture);
+            group.Name = this.Key;
             group.HeaderInfoLabel = Convert.ToString(this.Key, CultureInfo.CurrentCulture);
             
             if (this.HasSubgroups)

@@ -115,7 +115,7 @@ namespace Telerik.Windows.Controls.Core.Data
             {
                 this.AggregateResults[function.Name] = null;
 
-                if (this.ParentGroup != null)
+                if (this.ParentGroup != null && this.ParentGroup.Level >= 0)
                 {
                     this.ParentGroup.InvalidateAggregateResult(function.Name);
                 }

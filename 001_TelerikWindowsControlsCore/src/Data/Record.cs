@@ -182,8 +182,11 @@ namespace Telerik.Windows.Controls.Core.Data
             get { return this.isSelected; }
             set
             {
-                this.isSelected = value;
-                this.OnPropertyChanged(new PropertyChangedEventArgs("IsSelected"));
+                if (this.isSelected != value)
+                {
+                    this.isSelected = value;
+                    this.OnPropertyChanged(new PropertyChangedEventArgs("IsSelected"));
+                }
             }
         }
 
@@ -193,7 +196,7 @@ namespace Telerik.Windows.Controls.Core.Data
             set
             {
                 this.isCurrent = value;
-                this.OnPropertyChanged(new PropertyChangedEventArgs("isCurrent"));
+                this.OnPropertyChanged(new PropertyChangedEventArgs("IsCurrent"));
             }
         }
 

@@ -527,9 +527,7 @@ namespace Telerik.Windows.Controls.Core.Data
                 case NotifyCollectionChangedAction.Move:
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    break;
                 case NotifyCollectionChangedAction.Replace:
-                    break;
                 case NotifyCollectionChangedAction.Reset:
                     this.RecalculateGroups();
                     break;
@@ -651,6 +649,8 @@ namespace Telerik.Windows.Controls.Core.Data
                     this.DeleteRecord(e.OldStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Replace:
+                    this.DeleteRecord(e.OldStartingIndex);
+                    this.AddNewRecord(e.NewItems[0], e.NewStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     this.ResetRecords();

@@ -103,9 +103,12 @@ namespace Telerik.Windows.Controls.Core.Data
         internal virtual void RecalculateAggregateResults(GroupRecord groupRecord)
         {
 #pragma warning disable 168
-            foreach (var function in groupRecord.GroupDescription.InheritedAggregateFunctions)
+            for (; groupRecord != null && groupRecord.Level >= 0; groupRecord = groupRecord.ParentGroup)
             {
-                groupRecord.InvalidateAggregateResult(function.Name, groupDescriptions[groupRecord.Level]);
+                foreach (var function in groupRecord.GroupDescription.InheritedAggregateFunctions)
+                {
+                    groupRecord.InvalidateAggregateResult(function.Name, groupDescriptions[groupRecord.Level]);
+                }
             }
 #pragma warning restore 168
         }
@@ -151,6 +154,8 @@ namespace Telerik.Windows.Controls.Core.Data
                     position++;
                     result.ParentRecords.Insert(position, result.GroupForInsertion);
                 }
+
+                this.RecalculateAggregateResults(existingGroup ?? result.GroupForInsertion);
             }
             else
             {
@@ -177,10 +182,10 @@ namespace Telerik.Windows.Controls.Core.Data
             {
                 GroupFindResult result = this.FindParentGroup(targetCollection, (GroupRecord)newGroups[0]);
                 GroupRecord existingGroup = result.ExistingGroup;
-                records = result.ParentRecords;
+                if (existingGroup == null)
+                    return null;
 
-                if (existingGroup != null)
-                    records = existingGroup.Records;
+                records = existingGroup.Records;
             }
             else
             {
@@ -243,13 +248,14 @@ namespace Telerik.Windows.Controls.Core.Data
             }
 
             List<GroupRecord> emptyGroups = targetCollection.RemoveRecordAt(index, this.recordStore);
-            RecordTreeBuilder<TElement>.CleanUpEmptyGroups(targetCollection, emptyGroups);
+            this.CleanUpEmptyGroups(targetCollection, emptyGroups);
         }
 
-        static void CleanUpEmptyGroups(IList<Record> targetCollection, List<GroupRecord> emptyGroups)
+        void CleanUpEmptyGroups(IList<Record> targetCollection, List<GroupRecord> emptyGroups)
         {
             foreach (GroupRecord removedGroup in emptyGroups)
             {
+                this.RecalculateAggregateResults(removedGroup);
                 RemoveEmptyGroup(targetCollection, removedGroup);
             }
         }
@@ -271,16 +277,16 @@ namespace Telerik.Windows.Controls.Core.Data
             TElement dataItem = this.recordStore.DataList[recordIndex];
             var removedGroups = this.recordStore.RemoveFromGroup(recordIndex);
 
-            RecordTreeBuilder<TElement>.CleanUpEmptyGroups(targetCollection, removedGroups);
+            this.CleanUpEmptyGroups(targetCollection, removedGroups);
 
             this.AddExistingDataRecord(targetCollection, dataItem, recordIndex);
         }
 
         public void MoveRecord(IList<Record> targetCollection, int fromIndex, int toIndex)
         {
-            TElement dataItem = this.recordStore.DataList[fromIndex];
+            TElement dataItem = this.recordStore.DataList[this.dataListIsCopy ? fromIndex : toIndex];
             List<GroupRecord> emptyGroups = targetCollection.RemoveRecordAt(fromIndex, this.recordStore);
-            RecordTreeBuilder<TElement>.CleanUpEmptyGroups(targetCollection, emptyGroups);
+            this.CleanUpEmptyGroups(targetCollection, emptyGroups);
 
             this.AddNewDataRecord(targetCollection, dataItem, toIndex);
         }
@@ -373,7 +379,7 @@ namespace Telerik.Windows.Controls.Core.Data
             else if (typeof(TElement) == typeof(DataRowView))
                 return r1 => ((DataRowView)(object)r1)[fieldName];
             else if (typeof(TElement) == typeof(XmlNode))
-                return r1 => ((XmlNode)(object)r1).InnerText;
+                return r1 => ((XmlNode)(object)r1)[fieldName].InnerText;
 			else if (IsPrimitive())
 				return r1 => (object)r1;
             else if (fieldName.Contains(".") || fieldName.Contains("["))

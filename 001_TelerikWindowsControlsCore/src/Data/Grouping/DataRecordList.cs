@@ -63,9 +63,10 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
             this.ownerGroup = owner;
         }
 
-        internal GroupRecord RecordRemoved(int index, bool removedFromDataSource)
+        internal GroupRecord RecordRemoved(int index, bool removedFromDataSource, Record removedRecord)
         {
             int dataSourceIndex = 0;
+            GroupRecord changedGroup = null;
 
             int i = this.DataSourceIndexes.Count - 1;
             while (i >= 0)
@@ -74,7 +75,8 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
                 if (dataSourceIndex == index)
                 {
                     this.DataSourceIndexes.RemoveAt(i);
-                    this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, null, i));
+                    this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, removedRecord, i));
+                    changedGroup = this.ownerGroup;
                 }
                 else if (removedFromDataSource)
                 {
@@ -85,10 +87,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
                 i--;
             }
 
-            if (this.Count == 0)
-                return this.ownerGroup;
-
-            return null;
+            return changedGroup;
         }
 
         internal void RecordAdded(int index)

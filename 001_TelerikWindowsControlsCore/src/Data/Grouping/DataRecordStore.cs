@@ -49,7 +49,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         {
             RecordChangeDelegate notifyDelegate = delegate(DataRecordList target)
             {
-                Record record = target.RecordRemoved(index, removedFromDataSource);
+                Record record = target.RecordRemoved(index, removedFromDataSource, this.dataRecords[index]);
                 return record;
             };
 
@@ -92,6 +92,10 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         {
             IList<Record> changedRecords = this.NotifyRecordRemoved(index, true);
             this.dataRecords.RemoveAt(index);
+            if (this.dataListIsCopy)
+            {
+                this.DataList.RemoveAt(index);
+            }
             List<GroupRecord> emptyGroups = new List<GroupRecord>();
             foreach (Record record in changedRecords)
             {

@@ -44,8 +44,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
         internal int FindPreviousGroupPosition(IList<Record> records, GroupRecord groupRecord)
         {
-            GroupRecord firstGroup = records[0] as GroupRecord;
-            GroupDescription<TElement> groupDescription = this.GroupDescriptions[firstGroup.Level];
+            GroupDescription<TElement> groupDescription = this.GroupDescriptions[groupRecord.Level];
 
             for (int i = 0; i < records.Count; i++)
             {
@@ -75,7 +74,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         {
             int multiplier = groupDescription.SortDirection == System.ComponentModel.ListSortDirection.Ascending ? 1 : -1;
 
-            int compareResult = Comparer<object>.Default.Compare(first.Name, second.Name) * multiplier;
+            int compareResult = new NullValuesComparer<TElement>(Comparer<object>.Default).Compare(first.Name, second.Name) * multiplier;
 
             return compareResult > 0;
         }

@@ -7,28 +7,24 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         protected override void InsertItem(int index, RadGroupDescription item)
         {
             base.InsertItem(index, item);
-            SetParentGroup(index, item);
+            RecalculateParents(index - 1);
         }
 
         protected override void SetItem(int index, RadGroupDescription item)
         {
             base.SetItem(index, item);
-            SetParentGroup(index, item);
+            RecalculateParents(index - 1);
         }
 
         private void SetParentGroup(int index, RadGroupDescription item)
         {
-            if (index > 0)
-            {
-                item.ParentGroupDescription = base[index - 1];
-            }
+            item.ParentGroupDescription = index > 0 ? base[index - 1] : null;
         }
 
         protected override void MoveItem(int oldIndex, int newIndex)
         {
             base.MoveItem(oldIndex, newIndex);
-            SetParentGroup(newIndex, base[newIndex]);
-            RecalculateParents(newIndex);
+            RecalculateParents(System.Math.Min(oldIndex, newIndex) - 1);
         }
 
         private void RecalculateParents(int startIndex)
