@@ -52,6 +52,10 @@ namespace Controls.Tests
             Assert.Equal(typeof(Person), objects.ItemType);
             Assert.Equal(new[] { "Name", "Age" }, Names(objects));
 
+            var strings = new Definition(new List<string> { "Ann" });
+            Assert.Equal(typeof(string), strings.ItemType);
+            Assert.Equal(new[] { "This is a fake property. The values are supposed to be retrieved from the underlying PropertyDescriptor." }, Names(strings));
+
             var table = new DataTable("People");
             table.Columns.Add("Id", typeof(int));
             table.Columns.Add("City", typeof(string));
