@@ -37,6 +37,11 @@ namespace Telerik.Windows.Controls.UI
             // item is not a Record.
             rowItem.Record = record;
 
+            // Row appearance styles go on first, so the template step below leaves a styled row
+            // to its style.
+            if (element is RadRowItem)
+                ((RadRowItem)element).ApplyRowAppearance();
+
             Core.Data.IGroupRecord groupRecord = record as Core.Data.IGroupRecord;
             // Group containers take their ItemsSource from their own Records property, so nested
             // records render inside the group row.

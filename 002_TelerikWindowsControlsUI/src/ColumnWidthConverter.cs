@@ -23,13 +23,16 @@ namespace Telerik.Windows.Controls.UI
         {
             if (((GridLength)value).IsStar)
             {
-                return this.ConvertStarToDouble((GridLength)value);
+                // GridLength takes no negative size, which a star unit gives while the viewport
+                // is narrower than the fixed columns.
+                value = new GridLength(Math.Max(0, this.ConvertStarToDouble((GridLength)value)));
             }
             else if (((GridLength)value).IsAuto)
             {
-                return 0;
+                value = new GridLength(0);
             }
-            else if (targetType == typeof(double))
+
+            if (targetType == typeof(double))
             {
                 return ((GridLength)value).Value;
             }

@@ -110,7 +110,11 @@ namespace Telerik.Windows.Controls.UI
 
                     if (this.draggedCellIndex != -1 && draggingDestinationIndex != -1)
                     {
-                        this.itemsControl.ReorderColumns(this.draggedCellIndex, draggingDestinationIndex);
+                        // Header cells exist only for visible columns, so each cell is mapped to
+                        // its column's index among all columns, hidden ones included.
+                        var headerCells = this.itemsControl.GetHeaderRow().Items;
+                        var columns = this.itemsControl.RecordManager.FieldDescriptors;
+                        this.itemsControl.ReorderColumns(columns.IndexOf(headerCells[this.draggedCellIndex].Field.FieldDescriptor), columns.IndexOf(headerCells[draggingDestinationIndex].Field.FieldDescriptor));
                     }
                 }
 

@@ -70,6 +70,10 @@ namespace Telerik.Windows.Controls.UI
 
 		internal void RefreshColumnAppearance()
 		{
+			// A child definition's columns, which a child grid shows, have no owner to copy from.
+			if (this.owner == null)
+				return;
+
 			foreach (GridViewDataColumn dataColumn in this)
 			{
 				this.SetColumnAppearanceProperties(dataColumn);

@@ -154,6 +154,7 @@ namespace Telerik.Windows.Controls.UI
                     if (this.DataContext is Telerik.Windows.Controls.Core.Data.RecordManager)
                     {
                         this.recordManager = this.DataContext as Telerik.Windows.Controls.Core.Data.RecordManager;
+                        this.tableDefinition = this.recordManager.TableDefinition;
                         this.recordManager.TableDefinition.Owner = this;
                     }
                     else
@@ -606,6 +607,7 @@ namespace Telerik.Windows.Controls.UI
                             this.PerformGrouping(e.UniqueName, e.InsertionIndex);
                             break;
                         case GroupingEventAction.Remove:
+                            e.Handled = true;
                             this.Ungroup(e.UniqueName);
                             break;
                     }
@@ -629,10 +631,7 @@ namespace Telerik.Windows.Controls.UI
         {
             if (this.partRootItemsControl != null)
             {
-                if (this.ItemsSource == null)
-                    this.AddNewItemsToItemsControl(this.items);
-                else
-                    this.SetItemsControlDataSource();
+                this.SetItemsControlDataSource();
             }
         }
 
@@ -641,54 +640,9 @@ namespace Telerik.Windows.Controls.UI
             if (this.ItemsSource != null)
                 throw new InvalidOperationException(SR.GetString("ItemsSourceInUse"));
 
-            if (this.partRootItemsControl == null)
-                return;
-
-            switch (e.Action)
-            {
-                case NotifyCollectionChangedAction.Add:
-                    this.AddNewItemsToItemsControl(e.NewItems);
-                    break;
-                case NotifyCollectionChangedAction.Move:
-                    this.ReAddItemsToItemsControl();
-                    break;
-                case NotifyCollectionChangedAction.Remove:
-                    this.RemoveItemsFromItemsControl(e.OldItems);
-                    break;
-                case NotifyCollectionChangedAction.Replace:
-                    this.ReAddItemsToItemsControl();
-                    break;
-                case NotifyCollectionChangedAction.Reset:
-                    this.ReAddItemsToItemsControl();
-                    break;
-            }
-        }
-
-        private void AddNewItemsToItemsControl(IList newItems)
-        {
-            if (this.partRootItemsControl == null)
-                return;
-
-            foreach (Object record in newItems)
-                this.partRootItemsControl.Items.Add(record);
-        }
-
-        private void RemoveItemsFromItemsControl(IList itemsToRemove)
-        {
-            if (this.partRootItemsControl == null)
-                return;
-
-            foreach (Object record in itemsToRemove)
-                this.partRootItemsControl.Items.Remove(record);
-        }
-
-        private void ReAddItemsToItemsControl()
-        {
-            if (this.partRootItemsControl == null)
-                return;
-
-            this.partRootItemsControl.Items.Clear();
-            this.AddNewItemsToItemsControl(this.items);
+            // The items control shows the record manager's records, so Items become the data
+            // source as ItemsSource would; the record manager then follows their later changes.
+            this.TableDefinition.DataSource = this.items;
         }
 
         private static void ItemsSourcePropertyChanged(DependencyObject origin, DependencyPropertyChangedEventArgs args)

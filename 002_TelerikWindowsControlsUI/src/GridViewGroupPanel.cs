@@ -26,7 +26,7 @@ namespace Telerik.Windows.Controls.UI
 		/// <summary>
 		/// Occurs when the grid group panel requests grouping.
 		/// </summary>
-		public event RoutedEventHandler GroupingRequested
+		public event EventHandler<GroupingRequestedEventArgs> GroupingRequested
 		{
 			add { this.AddHandler(GroupingRequestedEvent, value); }
 			remove { this.RemoveHandler(GroupingRequestedEvent, value); }

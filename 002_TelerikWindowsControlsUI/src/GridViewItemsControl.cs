@@ -57,7 +57,7 @@ namespace Telerik.Windows.Controls.UI
 
         public static readonly RoutedEvent SortingRequestedEvent = EventManager.RegisterRoutedEvent("SortingRequested", RoutingStrategy.Bubble, typeof(EventHandler<SortingRequestedEventArgs>), typeof(GridViewItemsControl));
 
-        public event RoutedEventHandler SortingRequested
+        public event EventHandler<SortingRequestedEventArgs> SortingRequested
         {
             add { AddHandler(SortingRequestedEvent, value); }
             remove { RemoveHandler(SortingRequestedEvent, value); }
@@ -588,6 +588,7 @@ namespace Telerik.Windows.Controls.UI
             RecordManager.GroupsChanged += RecordManager_GroupsChanged;
             RecordManager.SortDescriptions.CollectionChanged += SortDescriptions_CollectionChanged;
             Columns.CollectionChanged += Columns_CollectionChanged;
+            ((INotifyCollectionChanged)TableDefinition.FieldDescriptors).CollectionChanged += TableDefinitionColumns_CollectionChanged;
         }
 
         void GridViewItemsControl_Unloaded(object sender, RoutedEventArgs e)
@@ -600,6 +601,7 @@ namespace Telerik.Windows.Controls.UI
             RecordManager.GroupsChanged -= RecordManager_GroupsChanged;
             RecordManager.SortDescriptions.CollectionChanged -= SortDescriptions_CollectionChanged;
             Columns.CollectionChanged -= Columns_CollectionChanged;
+            ((INotifyCollectionChanged)TableDefinition.FieldDescriptors).CollectionChanged -= TableDefinitionColumns_CollectionChanged;
         }
 
         private void ConfigureRecordManager()
@@ -650,6 +652,20 @@ namespace Telerik.Windows.Controls.UI
                 }
             }
         }       
+
+        //Triggers when the grid's columns change once bound: the record manager's copy, which the
+        //header and the rows use, is refilled from them (until a reorder makes both one collection).
+        private void TableDefinitionColumns_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (sender == Columns || !RecordManager.localFieldsCreated)
+                return;
+
+            Columns.SuspendNotifications();
+            Columns.Clear();
+            Columns.AddRange((GridViewColumnCollection)sender);
+            Columns.ResumeNotifications();
+            Columns.Reset();
+        }
 
         private void SortDescriptions_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {

@@ -75,7 +75,7 @@ namespace Telerik.Windows.Controls.UI
         /// <summary>
         /// Occurs when the GridViewRow value that has changed is about to be committed.
         /// </summary>
-        public event EventHandler<RecordCancelRoutedEventArgs> PreviewValidate
+        public event EventHandler<RecordValidatingRoutedEventArgs> PreviewValidate
         {
             add
             {
@@ -353,7 +353,9 @@ namespace Telerik.Windows.Controls.UI
             switch (this.ValidationMode)
             {
                 case Core.ValidationMode.Cell:
-                    wasUpdated = ObjectDataBinder.SetValue(this.Record, e.Field.FieldDescriptor.UniqueName, e.NewValue);
+                    // CommitEdit of the whole row names no field: its cells wrote their values as
+                    // each was committed.
+                    wasUpdated = e != null && ObjectDataBinder.SetValue(this.Record, e.Field.FieldDescriptor.UniqueName, e.NewValue);
                     break;
                 case Core.ValidationMode.Row:
                     foreach (GridViewCell cell in this.Items)

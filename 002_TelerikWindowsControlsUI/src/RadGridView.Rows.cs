@@ -183,6 +183,22 @@ namespace Telerik.Windows.Controls.UI
             this.SetBinding(RadRowItem.IsCurrentProperty, BindingMode.TwoWay, Record);
         }
 
+        /// <summary>
+        /// Styles the row from its grid's RowAppearance as it is prepared for its record: the
+        /// alternate style for an alternating record while UseAlternateRowStyle is on, else the
+        /// normal one. A row outside a RadGridView keeps its style.
+        /// </summary>
+        internal void ApplyRowAppearance()
+        {
+            RadGridView radGridView = this.GetVisualParent<RadGridView>();
+            if (radGridView == null)
+                return;
+            if (this.Record != null && this.Record.IsAlternating && radGridView.RowAppearance.UseAlternateRowStyle)
+                this.SetStyle(this.GetAlternateStyle(radGridView));
+            else
+                this.SetStyle(this.GetNormalStyle(radGridView));
+        }
+
         private void SetStyle(Style style)
         {
             if (style != null)

@@ -214,10 +214,13 @@ namespace Telerik.Windows.Controls.UI
             {
                 this.groupRowAppearance = value;
                 // Realized rows are reset so that group rows are rebuilt with the new settings.
-                var virtualizingPanel = GridViewItemsControl.GetVirtualizingPanel(this.MasterGridView) as VirtualizingPanelBase;
-                if (virtualizingPanel != null)
+                if (this.MasterGridView != null)
                 {
-                    virtualizingPanel.ResetVisibleItems();
+                    var virtualizingPanel = GridViewItemsControl.GetVirtualizingPanel(this.MasterGridView) as VirtualizingPanelBase;
+                    if (virtualizingPanel != null)
+                    {
+                        virtualizingPanel.ResetVisibleItems();
+                    }
                 }
             }
         }
@@ -387,6 +390,8 @@ namespace Telerik.Windows.Controls.UI
                 DataSet ds = (DataSet)this.ItemsSource;
                 DataTable dataTable = ds.Tables[this.DataMember];
 
+                // A rebuild replaces the levels an earlier build made instead of adding to them.
+                this.TableDefinition.ChildTableDefinitions.Clear();
                 // Only the engine's data source becomes the DataTable; ItemsSource keeps referring
                 // to the whole DataSet.
                 this.TableDefinition.DataSource = dataTable;

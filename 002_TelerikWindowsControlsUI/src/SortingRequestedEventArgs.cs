@@ -4,7 +4,7 @@ namespace Telerik.Windows.Controls.UI
 {
     #region GridViewDataControl
 
-    internal class SortingRequestedEventArgs : RoutedEventArgs
+    public class SortingRequestedEventArgs : RoutedEventArgs
     {
         #region Properties
 

@@ -166,7 +166,7 @@ namespace Telerik.Windows.Controls.Core.Data
             {
                 success = true;
             }
-            else
+            else if (dataType != null)
             {
                 Type underlyingType = Nullable.GetUnderlyingType(dataType);
                 if (underlyingType != null && typeof(IComparable).IsAssignableFrom(underlyingType))

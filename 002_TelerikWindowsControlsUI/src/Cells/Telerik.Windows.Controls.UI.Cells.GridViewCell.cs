@@ -88,16 +88,16 @@ namespace Telerik.Windows.Controls.UI.Cells {
         private Key keyCancel;
         private bool suppressEditCancellingEvent;
         private GridViewItemsControl parentGrid;
-        private GridViewRow parentRow;
+        private RadRowItem parentRow;
 
         static GridViewCell() {
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata( typeof( GridViewCell ), new FrameworkPropertyMetadata( typeof( GridViewCell ) ) );
         }
 
-        private GridViewRow ParentRow {
+        private RadRowItem ParentRow {
             get {
                 if( this.parentRow == null ) {
-                    this.parentRow = this.GetVisualParent<GridViewRow>();
+                    this.parentRow = this.GetVisualParent<RadRowItem>();
                     if( this.parentRow == null ) {
                         this.parentRow = this.GetVisualParent<GridViewNewRow>();
                     }
@@ -388,7 +388,9 @@ namespace Telerik.Windows.Controls.UI.Cells {
                 if( column.EditorSettings != null ) {
                     return ( GridViewCellEditor )column.EditorSettings.CreateEditor();
                 } else {
-                  return new GridViewTextBoxEditor();
+                    // Settings bind the editor's Value to its TextBox; a column with no DataType
+                    // edits text.
+                    return ( GridViewCellEditor )new TextBoxEditorSettings { DataType = column.DataType ?? typeof( string ) }.CreateEditor();
                 }
             }
             return null;

@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Telerik.Windows.Controls.UI.GridView
 {
-    internal class GroupingRequestedEventArgs : RoutedEventArgs
+    public class GroupingRequestedEventArgs : RoutedEventArgs
     {
         private GroupingEventAction action;
         private int? insertionIndex;
