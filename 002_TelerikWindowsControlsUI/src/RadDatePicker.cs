@@ -194,7 +194,7 @@ namespace Telerik.Windows.Controls.UI
                     }
                 }
                 
-                if (Flags.HasCalendar && calendar.SelectedDate.HasValue && calendar.SelectedDate != parsed)
+                if (Flags.HasCalendar && calendar.SelectedDate != parsed)
                 {
                     calendar.SelectedDate = parsed;
                 }
