@@ -391,7 +391,7 @@ namespace Telerik.Windows.Controls.Core.Data
 
 		internal static bool IsPrimitive()
 		{
-			return typeof(TElement).IsPrimitive || typeof(TElement) == typeof(string) || typeof(TElement) == typeof(DateTime) || typeof(TElement) == typeof(decimal) || typeof(TElement) == typeof(Guid) || typeof(TElement) == typeof(TimeSpan);
+			return ListBindingHelper.IsPrimitiveType(typeof(TElement));
 		}
 
         #endregion
