@@ -69,7 +69,7 @@ namespace Telerik.Windows.Controls.UI
             "DisplayMode",
             typeof(CalendarMode),
             typeof(RadCalendar),
-            new PropertyMetadata(CalendarMode.Month, OnDisplayModeChanged));
+            new PropertyMetadata(CalendarMode.Month, OnDisplayModePropertyChanged));
 
         /// <summary>
         /// Identifies the HeaderVisibility dependency property.
@@ -254,7 +254,7 @@ namespace Telerik.Windows.Controls.UI
             base.OnDisplayModeChanged(e);
             CalendarMode oldMode = ToCalendarMode(e.OldMode);
             CalendarMode newMode = ToCalendarMode(e.NewMode);
-            this.DisplayMode = newMode;
+            this.SetCurrentValue(RadCalendar.DisplayModeProperty, newMode);
             this.UpdateHeader();
             if (this.DisplayModeChanged != null && oldMode != newMode)
             {
@@ -293,7 +293,7 @@ namespace Telerik.Windows.Controls.UI
             return mode == System.Windows.Controls.CalendarMode.Month ? CalendarMode.Month : CalendarMode.Year;
         }
 
-        private static void OnDisplayModeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnDisplayModePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             RadCalendar calendar = (RadCalendar)sender;
             if (ToCalendarMode(((Calendar)calendar).DisplayMode) != (CalendarMode)e.NewValue)
