@@ -1,6 +1,6 @@
 /*
  * Finds a named element by checking the element itself, then its name scope through FindName, then
- * searching each visual child depth-first, and returns the first match or null.
+ * searching each visual child that is a FrameworkElement depth-first, and returns the first match or null.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -28,7 +28,8 @@ namespace Telerik.Windows.Controls.Core
                 {
                     for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parentVisual); i++)
                     {
-                        childElement = GetChildByName(VisualTreeHelper.GetChild(parentVisual, i) as FrameworkElement, partName);
+                        FrameworkElement child = VisualTreeHelper.GetChild(parentVisual, i) as FrameworkElement;
+                        childElement = (child != null) ? GetChildByName(child, partName) : null;
                         if (childElement != null)
                         {
                             break;
