@@ -105,8 +105,14 @@ namespace Telerik.Windows.Controls.UI
                 {
                     var draggingDestinationIndex = GetCurrentIndex(this.itemsControl, ((MouseButtonEventArgs)args).GetPosition);
 
-                    if (draggingDestinationIndex < 0) { return; }
-                    if (draggingDestinationIndex == this.draggedCellIndex) { return; }
+                    if (draggingDestinationIndex < 0 || draggingDestinationIndex == this.draggedCellIndex)
+                    {
+                        // A click, or a drop outside the header row: only a drop on the group panel leaves the cell for the panel to take.
+                        if (this.itemsControl.GridViewGroupPanel == null || !IsMouseOverTarget(this.itemsControl.GridViewGroupPanel, ((MouseButtonEventArgs)args).GetPosition))
+                            this.selectedItems.Clear();
+                        this.originalSender = null;
+                        return;
+                    }
 
                     if (this.draggedCellIndex != -1 && draggingDestinationIndex != -1)
                     {
