@@ -81,7 +81,7 @@ namespace Telerik.Windows.Controls.UI
 		private void TryBindToGroupDescriptions()
 		{
 			GridViewDataControl ownerGrid = this.GetVisualParent<GridViewDataControl>();
-			if (ownerGrid != null && ownerGrid.ItemsSource != null)
+			if (ownerGrid != null)
 			{
 				// reset the "Items" property otherwise the updating won't work because ItemsSource is bound to an ObservableCollection which will raise CollectionChanged each time
 				this.ItemsSource = null;
