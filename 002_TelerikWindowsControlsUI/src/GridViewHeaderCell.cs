@@ -69,7 +69,7 @@ namespace Telerik.Windows.Controls.UI
             if (Field == null)
                 return;
 
-	        if (Field.FieldDescriptor.HeaderText == null)
+	        if (string.IsNullOrEmpty(Field.FieldDescriptor.HeaderText))
                 HeaderText = Field.FieldDescriptor.UniqueName;
             else
                 HeaderText = Field.FieldDescriptor.HeaderText;
