@@ -288,6 +288,16 @@ namespace Telerik.Windows.Controls.UI
         {
             if (this.ParentGrid != null)
                 GridViewColumn.BindCellPropertiesToColumn(item, fieldDescriptor, columnDefinition, ParentGrid, GridViewColumn.CellStyleProperty);
+            ((GridViewCell)item).EditCommitted += new EventHandler<FieldRoutedEventArgs>(Cell_EditCommitted);
+        }
+
+        /// <summary>
+        /// Writes a committed edit of one of this row's own cells to the master record's data item,
+        /// as GridViewRow does; edits in the child grids bubble past without reaching it.
+        /// </summary>
+        private void Cell_EditCommitted(object sender, FieldRoutedEventArgs e)
+        {
+            ObjectDataBinder.SetValue(this.Record, e.Field.FieldDescriptor.UniqueName, e.NewValue);
         }
 
         /// <summary>
