@@ -62,7 +62,9 @@ namespace Telerik.Windows.Controls.UI
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
-            // Unloading detaches the handler, so the field's event no longer references this cell.
+            // Unloading detaches the handler, so the field's event no longer references this cell;
+            // loading again attaches it again.
+            this.Loaded += new RoutedEventHandler(this.RadItem_Loaded);
             this.Unloaded += new RoutedEventHandler(this.RadItem_Unloaded);
             this.SetTextAlignment();
         }
@@ -84,6 +86,16 @@ namespace Telerik.Windows.Controls.UI
         #endregion Public Methods
 
         #region Private Methods
+
+        private void RadItem_Loaded(object sender, RoutedEventArgs e)
+        {
+            this.UnhookFieldEvents();
+            if (this.field != null)
+            {
+                this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
+                this.Content = this.ApplyFormatExpression(this.field.Value);
+            }
+        }
 
         private void RadItem_Unloaded(object sender, RoutedEventArgs e)
         {

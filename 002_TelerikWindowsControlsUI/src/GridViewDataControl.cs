@@ -241,7 +241,7 @@ namespace Telerik.Windows.Controls.UI
                 }
             }
 
-            this.Focus();
+            this.ItemsControl.Focus();
         }
 
         private Record FindNextCurrentRecord(Record row, Key key)

@@ -262,6 +262,10 @@ namespace Telerik.Windows.Controls.UI
 
         void GridViewItemsControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Unloaded disconnected the data events (a tab switch, say): connect them again, once.
+            DisconnectFromDataEvents();
+            ConnectToDataEvents();
+
             if (!IsHierarchyRoot)
                 ExpandToAvailableSpace();
 
@@ -913,7 +917,10 @@ namespace Telerik.Windows.Controls.UI
             base.OnPreviewMouseUp(e);
 
             if (DragDropManager.IsMouseOverTarget(GridViewGroupPanel, new DragDropManager.GetPositionDelegate(e.GetPosition)))
+            {
+                this.GridViewGroupPanel.selectedItem = null;
                 return;
+            }
 
             if (this.GridViewGroupPanel != null)
             {
@@ -930,13 +937,30 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
+        // The rows' own ScrollViewers mark every wheel event handled, so the grid scrolls its rows before they see it.
+        protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
+        {
+            base.OnPreviewMouseWheel(e);
+
+            if ((e.OriginalSource as DependencyObject).GetVisualParent<GridViewItemsControl>() == this)
+            {
+                ScrollViewer scrollViewer = (ScrollViewer)Template.FindName("PART_ItemsScrollViewer", this);
+                if (e.Delta < 0)
+                    scrollViewer.LineDown();
+                else
+                    scrollViewer.LineUp();
+
+                e.Handled = true;
+            }
+        }
+
         protected override void OnPreviewKeyDown(System.Windows.Input.KeyEventArgs e)
         {
             base.OnPreviewKeyDown(e);
             var mod = Keyboard.Modifiers;
             if (e.Key == Key.Up || e.Key == Key.Down)
             {
-                GridViewItemsControl gridViewItemsControl = (e.OriginalSource as UIElement).GetVisualParent<GridViewItemsControl>();
+                GridViewItemsControl gridViewItemsControl = e.OriginalSource as GridViewItemsControl ?? (e.OriginalSource as UIElement).GetVisualParent<GridViewItemsControl>();
 
                 if (gridViewItemsControl == this)
                 {

@@ -162,7 +162,16 @@ namespace Telerik.Windows.Controls.UI
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
+            Loaded += new RoutedEventHandler(this.GridViewRow_Loaded);
             Unloaded += new RoutedEventHandler(this.GridViewRow_Unloaded);
+        }
+
+        // A row loaded again (after a tab switch, say) subscribes again what unloading detached, once.
+        void GridViewRow_Loaded(object sender, RoutedEventArgs e)
+        {
+            GridViewRowUnload();
+            if (this.Record != null)
+                GridViewRowLoad();
         }
 
         void GridViewRow_Unloaded(object sender, RoutedEventArgs e)
