@@ -56,6 +56,7 @@ namespace Telerik.Windows.Controls.UI
         private ObservableCollection<object> items;
 
         internal ItemsControl partRootItemsControl;
+        private CarouselItem selectedItem;
 
         static RadCarousel()
         {
@@ -191,6 +192,10 @@ namespace Telerik.Windows.Controls.UI
         private void SelectedItemChanged(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
+            // Items without a Record have no record selection to deselect the earlier one.
+            if (this.selectedItem != null && this.selectedItem != e.OriginalSource && this.selectedItem.Record == null)
+                this.selectedItem.IsSelected = false;
+            this.selectedItem = e.OriginalSource as CarouselItem;
             RadCarouselPanel panel = this.FindCarouselPanel();
             panel.BringIntoView(e.OriginalSource as CarouselItem);
         }
