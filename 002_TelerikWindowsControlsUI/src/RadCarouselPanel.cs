@@ -1856,10 +1856,12 @@ namespace Telerik.Windows.Controls.UI
 
         /// <summary>
         /// Both scroll directions are measured against the horizontal offset. Example: current
-        /// offset 2 and a requested 5.7 floor to 5 and give MoveBy(3).
+        /// offset 2 and a requested 5.7 floor to 5 and give MoveBy(3). An offset beyond the range
+        /// (Home and End ask for infinities) is taken as the range's end.
         /// </summary>
         private void ScrollTrackMoveBy(double offset)
         {
+            offset = Math.Max(0, Math.Min(offset, extent.Width - viewport.Width));
             int scrollUnitAmount = Convert.ToInt32(Math.Floor(offset) - scrollOffset.X);
             if (scrollUnitAmount != 0)
                 MoveBy(scrollUnitAmount);
