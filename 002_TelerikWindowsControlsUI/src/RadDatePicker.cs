@@ -179,7 +179,7 @@ namespace Telerik.Windows.Controls.UI
                 {
                     formatInfo = new FormatInfo(GetCultureToUse().DateTimeFormat, 2029);
                     dateTimeParser = new DateTimeParser(false, formatInfo);
-                    parsed = dateTimeParser.Parse(inputBox.Text).Evaluate(DateTime.Now, formatInfo);
+                    parsed = dateTimeParser.Parse(inputBox.Text).Evaluate(DateTime.Today, formatInfo);
                 }
                 catch (DateParseException exception)
                 {
