@@ -103,6 +103,8 @@ namespace Controls.Tests
             Assert.Throws(Parsing("DateParseException"), () => Parse("2/30/2009", Us));
             Assert.Throws(Parsing("DateParseException"), () => Parse("pm", Us));
             Assert.Throws(Parsing("DateParseException"), () => Parse("25:00", Us));
+            Assert.Throws(Parsing("DateParseException"), () => Parse("", Us));
+            Assert.Throws(Parsing("DateParseException"), () => Parse("abc", Us));
         }
     }
 }

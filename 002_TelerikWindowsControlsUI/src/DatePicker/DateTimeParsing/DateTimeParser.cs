@@ -3,7 +3,7 @@
  * the time part runs from the number before the first time separator (or a trailing number and
  * AM/PM designator) to the end, and the tokens before it form the date part. Where the time
  * separator equals the date separator, a separator starts the time only after a date token, so
- * "12.3.2009" stays a date.
+ * "12.3.2009" stays a date. Text with no date or time token is an error.
  */
 using System.Collections.Generic;
 using System.Globalization;
@@ -57,6 +57,9 @@ namespace Telerik.Windows.Controls.UI.DatePicker.DateTimeParsing
             {
                 date.RemoveAll(token => token.TokenType == "WEEKDAYNAME");
             }
+
+            if (date.Count == 0 && timeStart == tokens.Length)
+                throw new DateParseException("No date or time given");
 
             DateEntry dateEntry;
             if (date.Count == 0)
