@@ -354,17 +354,17 @@ namespace Telerik.Windows.Controls.UI
         private void OnRootVisualMouseWheel(object sender, MouseWheelEventArgs e)
         {
             int steps;
-            bool positive = (e.Delta / 3 > 0);
+            bool positive = (e.Delta / Mouse.MouseWheelDeltaForOneLine > 0);
             if (positive)
             {
-                for (steps = 0; steps < Math.Abs(e.Delta / 3); steps++)
+                for (steps = 0; steps < Math.Abs(e.Delta / Mouse.MouseWheelDeltaForOneLine); steps++)
                 {
                     this.ChangeValue(this.SmallChange);
                 }
             }
             else
             {
-                for (steps = 0; steps < Math.Abs(e.Delta / 3); steps++)
+                for (steps = 0; steps < Math.Abs(e.Delta / Mouse.MouseWheelDeltaForOneLine); steps++)
                 {
                     this.ChangeValue( - this.SmallChange);
                 }
