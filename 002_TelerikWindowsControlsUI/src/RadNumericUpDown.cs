@@ -407,11 +407,13 @@ namespace Telerik.Windows.Controls.UI
                     this.Increase.Focus();
                     return true;
                 case Key.Back:
+                case Key.Delete:
                     if (!IsEditable)
                     {
                         return true;
                     }
                     break;
+                case Key.Tab:
                 case Key.Right:
                     break;
                 case Key.Left:
@@ -423,12 +425,15 @@ namespace Telerik.Windows.Controls.UI
                     }
                     break;
                 case Key.Decimal:
+                case Key.OemPeriod:
+                case Key.OemComma:
                     if (!IsEditable)
                     {
                         return true;
                     }
                     break;
                 case Key.Subtract:
+                case Key.OemMinus:
                     if (!IsEditable)
                     {
                         return true;
