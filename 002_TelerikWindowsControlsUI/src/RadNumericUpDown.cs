@@ -354,17 +354,17 @@ namespace Telerik.Windows.Controls.UI
         private void OnRootVisualMouseWheel(object sender, MouseWheelEventArgs e)
         {
             int steps;
-            bool positive = (e.Delta / 3 > 0);
+            bool positive = (e.Delta / Mouse.MouseWheelDeltaForOneLine > 0);
             if (positive)
             {
-                for (steps = 0; steps < Math.Abs(e.Delta / 3); steps++)
+                for (steps = 0; steps < Math.Abs(e.Delta / Mouse.MouseWheelDeltaForOneLine); steps++)
                 {
                     this.ChangeValue(this.SmallChange);
                 }
             }
             else
             {
-                for (steps = 0; steps < Math.Abs(e.Delta / 3); steps++)
+                for (steps = 0; steps < Math.Abs(e.Delta / Mouse.MouseWheelDeltaForOneLine); steps++)
                 {
                     this.ChangeValue( - this.SmallChange);
                 }
@@ -407,11 +407,13 @@ namespace Telerik.Windows.Controls.UI
                     this.Increase.Focus();
                     return true;
                 case Key.Back:
+                case Key.Delete:
                     if (!IsEditable)
                     {
                         return true;
                     }
                     break;
+                case Key.Tab:
                 case Key.Right:
                     break;
                 case Key.Left:
@@ -423,12 +425,15 @@ namespace Telerik.Windows.Controls.UI
                     }
                     break;
                 case Key.Decimal:
+                case Key.OemPeriod:
+                case Key.OemComma:
                     if (!IsEditable)
                     {
                         return true;
                     }
                     break;
                 case Key.Subtract:
+                case Key.OemMinus:
                     if (!IsEditable)
                     {
                         return true;
