@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
@@ -51,6 +52,10 @@ namespace Controls.Tests
             var objects = new Definition(new List<Person> { new Person { Name = "Ann", Age = 3 } });
             Assert.Equal(typeof(Person), objects.ItemType);
             Assert.Equal(new[] { "Name", "Age" }, Names(objects));
+
+            var items = new Definition(new ObservableCollection<object> { new Person { Name = "Ann", Age = 3 } });
+            Assert.Equal(typeof(Person), items.ItemType);
+            Assert.Equal(new[] { "Name", "Age" }, Names(items));
 
             var strings = new Definition(new List<string> { "Ann" });
             Assert.Equal(typeof(string), strings.ItemType);

@@ -4,7 +4,8 @@
  * and a DataView DataRowViews, both described by the table's columns and relations; a collection
  * view stands for its source collection; XmlNodes are described by the child elements of the first
  * node; primitive items by one descriptor that returns the item itself; a typed list by its own
- * descriptors; anything else by the element type of its generic list or enumerable interface.
+ * descriptors; anything else by the element type of its generic list or enumerable interface, or
+ * by the first item's type where that element type is only object.
  */
 using System;
 using System.Collections;
@@ -64,6 +65,11 @@ namespace Telerik.Windows.Controls.Core.Data
                 }
 
                 return new ListTypeData(new PropertyDescriptorCollection(nodeProperties.ToArray()), typeof(XmlNode));
+            }
+
+            if (itemType == typeof(object) && firstItem != null)
+            {
+                itemType = firstItem.GetType();
             }
 
             if (IsPrimitiveType(itemType))
