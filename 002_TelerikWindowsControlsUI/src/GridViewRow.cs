@@ -370,6 +370,11 @@ namespace Telerik.Windows.Controls.UI
             int dataSourceIndex = ((DataRecord)this.Record).DataSourceIndex;
             if (wasUpdated)
             {
+                if (dataSourceIndex == -1)
+                {
+                    this.AddToDataSource(((DataRecord)this.Record).Data);
+                }
+
                 if (!(this.Record.RecordManager.TableDefinition.DataSource is INotifyPropertyChanged) && !(this.Record.RecordManager.TableDefinition.DataSource is IBindingList))
                 {
                     // now we explicitly add/update data if record data source does not notify.
@@ -391,9 +396,12 @@ namespace Telerik.Windows.Controls.UI
                     }
                     else
                     {
-                        if (dataSourceIndex == -1)
-                            this.Record.RecordManager.AddNewRecord(((DataRecord)this.Record).Data, this.Record.RecordManager.Records.Count);
-                        else
+                        // Only an item from IBindingList.AddNew, made while notifications were
+                        // suspended, needs its record here; the source told of any other new item.
+                        IBindingList bindingList = this.Record.RecordManager.TableDefinition.DataSource as IBindingList;
+                        if (dataSourceIndex == -1 && bindingList != null && bindingList.AllowNew)
+                            this.Record.RecordManager.AddNewRecord(((DataRecord)this.Record).Data, -1);
+                        else if (dataSourceIndex != -1)
                             this.Record.RecordManager.UpdateRecord(dataSourceIndex);
                     }
                 }
@@ -405,6 +413,18 @@ namespace Telerik.Windows.Controls.UI
 
             if (this is GridViewNewRow)
                 this.Visibility = System.Windows.Visibility.Collapsed;
+        }
+
+        // A new item goes into its source once, unless already there (AddNew, or the
+        // AddingNewDataItem handler); a notifying list then adds its record itself.
+        private void AddToDataSource(object data)
+        {
+            System.Collections.IList list = this.Record.RecordManager.TableDefinition.DataSource as System.Collections.IList;
+            System.Data.DataRow row = data as System.Data.DataRow;
+            if (list != null && !list.Contains(data))
+                list.Add(data);
+            else if (row != null && row.RowState == System.Data.DataRowState.Detached)
+                row.Table.Rows.Add(row);
         }
 
         internal void ResetTemplate()

@@ -683,7 +683,10 @@ namespace Telerik.Windows.Controls.Core.Data
                     this.AddNewRecord(dataItem, e.NewIndex);
                     break;
                 case ListChangedType.ItemChanged:
-                    this.UpdateRecord(e.NewIndex);
+                    // The item that AddNew made gets its record only when the new row commits it.
+                    list = sender as IList;
+                    if (list == null || list[e.NewIndex] != this.newDataItem)
+                        this.UpdateRecord(e.NewIndex);
                     break;
                 case ListChangedType.ItemDeleted:
                     this.DeleteRecord(e.NewIndex);

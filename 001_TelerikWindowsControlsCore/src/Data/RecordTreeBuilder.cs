@@ -126,7 +126,8 @@ namespace Telerik.Windows.Controls.Core.Data
             int position = index;
             if (position == -1)
             {
-                position = this.recordStore.Count;
+                // A live list already holds the new item; a copied one takes it at the end.
+                position = this.dataListIsCopy ? this.recordStore.Count : this.itemList.IndexOf(dataItem);
             }
 
             this.recordStore.AddRecordAt(position, dataItem);
