@@ -440,11 +440,14 @@ namespace Telerik.Windows.Controls.Core.Data
 
         private void CreateLocalFields()
         {
-            this.FieldDescriptors.Clear();
-
-            foreach (var f in this.TableDefinition.FieldDescriptors)
+            if (this.FieldDescriptors != this.TableDefinition.FieldDescriptors)
             {
-                this.FieldDescriptors.Add(f);
+                this.FieldDescriptors.Clear();
+
+                foreach (var f in this.TableDefinition.FieldDescriptors)
+                {
+                    this.FieldDescriptors.Add(f);
+                }
             }
             this.OnFieldsCreated(EventArgs.Empty);
 
