@@ -47,10 +47,7 @@ namespace Telerik.Windows.Controls.UI
                 {
                     this.UnhookFieldEvents();
                     this.field = value;
-                    this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
-                    // Content holds the formatted value, not the raw one, and is refreshed both
-                    // here and in field_PropertyChanged.
-                    this.Content = this.ApplyFormatExpression(this.field.Value);
+                    this.HookFieldEvents();
                 }
             }
         }        
@@ -92,9 +89,16 @@ namespace Telerik.Windows.Controls.UI
             this.UnhookFieldEvents();
             if (this.field != null)
             {
-                this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
-                this.Content = this.ApplyFormatExpression(this.field.Value);
+                this.HookFieldEvents();
             }
+        }
+
+        private void HookFieldEvents()
+        {
+            this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
+            // Content holds the formatted value, not the raw one, and is refreshed both
+            // here and in field_PropertyChanged.
+            this.Content = this.ApplyFormatExpression(this.field.Value);
         }
 
         private void RadItem_Unloaded(object sender, RoutedEventArgs e)
