@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using Telerik.Windows.Controls.Core.Data;
 using Telerik.Windows.Controls.Core.Data.Grouping;
+using Telerik.Windows.Controls.Core.Data.Grouping.Aggregates;
 using Xunit;
 using Record = Telerik.Windows.Controls.Core.Data.Record;
 
@@ -62,6 +63,18 @@ namespace Controls.Tests
 
             Assert.Equal(-1, searcher.FindPreviousGroupPosition(new List<Record>(), ten));
             Assert.Equal(0, searcher.FindPreviousGroupPosition(new List<Record> { root.Records[0] }, ten));
+        }
+
+        [Fact]
+        public void MinOfAnEmptyGroupShowsAsEmptyText()
+        {
+            var group = new GroupRecord();
+            group.SetRecords(new RecordCollection());
+
+            AggregateResult min = new MinFunction("Min", "Age", "Min").Calculate(group);
+
+            Assert.Null(min.Value);
+            Assert.Equal(string.Empty, min.ToString());
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using Telerik.Windows.Controls.Core.Data;
@@ -84,6 +85,25 @@ namespace Controls.Tests
             var set = new Definition(new DataSet());
             Assert.Null(set.ItemType);
             Assert.Empty(set.Properties);
+        }
+
+        [Fact]
+        public void TypedXmlChildReadsItsValueOrNullWhenMissing()
+        {
+            var document = new XmlDocument();
+            document.Schemas.Add(null, XmlReader.Create(new StringReader(
+                "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema'><xs:element name='people'><xs:complexType><xs:sequence>" +
+                "<xs:element name='person' maxOccurs='unbounded'><xs:complexType><xs:sequence>" +
+                "<xs:element name='name' type='xs:string'/><xs:element name='age' type='xs:int' minOccurs='0'/>" +
+                "</xs:sequence></xs:complexType></xs:element></xs:sequence></xs:complexType></xs:element></xs:schema>")));
+            document.LoadXml("<people><person><name>Ann</name><age>3</age></person><person><name>Bo</name></person></people>");
+            document.Validate(null);
+            var nodes = new Definition(document.DocumentElement.ChildNodes);
+            PropertyDescriptor age = nodes.Properties["age"];
+
+            Assert.Equal(typeof(int), age.PropertyType);
+            Assert.Equal(3, age.GetValue(document.DocumentElement.ChildNodes[0]));
+            Assert.Null(age.GetValue(document.DocumentElement.ChildNodes[1]));
         }
     }
 }

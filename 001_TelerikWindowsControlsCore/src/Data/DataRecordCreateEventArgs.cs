@@ -76,7 +76,7 @@ namespace Telerik.Windows.Controls.Core.Data
             {
                 return ((XmlNode)this.Data)[propertyName].InnerText;
             }
-            else if (ListBindingHelper.IsPrimitiveType(this.Data.GetType()))
+            else if (this.Data != null && ListBindingHelper.IsPrimitiveType(this.Data.GetType()))
             {
                 return this.Data;
             }

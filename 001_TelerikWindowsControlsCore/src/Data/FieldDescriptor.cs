@@ -146,6 +146,10 @@ namespace Telerik.Windows.Controls.Core.Data
             clone.UniqueName = this.UniqueName;
             clone.DataType = this.DataType;
             clone.IsVisible = this.IsVisible;
+            clone.DataField = this.DataField;
+            clone.IsReadOnly = this.IsReadOnly;
+            clone.DataFormatString = this.DataFormatString;
+            clone.IsDataBound = this.IsDataBound;
 
             return clone;
         }

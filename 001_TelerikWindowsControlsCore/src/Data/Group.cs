@@ -163,7 +163,7 @@ namespace Telerik.Windows.Controls.Core.Data
             else
                 group = group.OrderByDescending(g => g.Key, nullValuesComparer);
 
-            return group;
+            return group.ToList();
         }
 
         private IEnumerable<int> SortIndexes(IEnumerable<int> indexes)

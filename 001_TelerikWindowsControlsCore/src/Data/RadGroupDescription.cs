@@ -20,6 +20,7 @@ namespace Telerik.Windows.Controls.Core.Data
     {
         private List<AggregateFunction> aggregateFunctions;
         private PropertyDescriptorCollection properties;
+        private Type propertiesType;
         private PropertyChangedEventHandler propertyChanged;
         private ListSortDirection sortDirection;
         private RadGroupDescription parentGroupDescription;
@@ -152,21 +153,27 @@ namespace Telerik.Windows.Controls.Core.Data
         /// <returns>The group name of the item.</returns>
         public override object GroupNameFromItem(object item, int level, CultureInfo culture)
         {
+            object name;
             if (item is DataRowView)
             {
-                return (item as DataRowView)[this.PropertyName];
+                name = (item as DataRowView)[this.PropertyName];
             }
             else if (item is XmlNode)
             {
-                return (item as XmlNode)[this.PropertyName].InnerText;
+                name = (item as XmlNode)[this.PropertyName].InnerText;
             }
-
-            if (this.properties == null)
+            else
             {
-                this.properties = TypeDescriptor.GetProperties(item);
+                if (this.properties == null || this.propertiesType != item.GetType())
+                {
+                    this.properties = TypeDescriptor.GetProperties(item);
+                    this.propertiesType = item.GetType();
+                }
+
+                name = this.properties[this.PropertyName].GetValue(item);
             }
 
-            return this.properties[this.PropertyName].GetValue(item);
+            return this.Converter != null ? this.Converter.Convert(name, typeof(object), level, culture) : name;
         }
         #endregion
     }

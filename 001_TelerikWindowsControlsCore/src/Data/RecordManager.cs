@@ -318,7 +318,7 @@ namespace Telerik.Windows.Controls.Core.Data
             if (this.EnumerableData is CollectionView)
             {
                 CollectionView collectionView = (CollectionView)this.EnumerableData;
-                this.SortDescriptions.AddRange(collectionView.SortDescriptions);
+                this.SortDescriptions.AddRange(collectionView.SortDescriptions.Except(this.SortDescriptions).ToList());
             }
             sortDescriptions.ResumeNotifications();
         }
@@ -331,9 +331,10 @@ namespace Telerik.Windows.Controls.Core.Data
                 CollectionView collectionView = (CollectionView)this.EnumerableData;
                 if (collectionView.GroupDescriptions != null)
                 {
-                    foreach (PropertyGroupDescription radGroupDescription in collectionView.GroupDescriptions)
+                    foreach (PropertyGroupDescription radGroupDescription in collectionView.GroupDescriptions.OfType<PropertyGroupDescription>())
                     {
-                        this.GroupDescriptions.Add(new RadGroupDescription(radGroupDescription.PropertyName));
+                        if (!this.GroupDescriptions.Any(g => g.PropertyName == radGroupDescription.PropertyName))
+                            this.GroupDescriptions.Add(new RadGroupDescription(radGroupDescription.PropertyName));
                     }
                 }
             }
@@ -400,6 +401,13 @@ namespace Telerik.Windows.Controls.Core.Data
                 return;
 
             this.DataSourceAdapter.DataSourceChanged -= new EventHandler<DataSourceChangedEventArgs>(DataManager_DataSourceChanged);
+            this.DataSourceAdapter.UnsubscribeFromEvents(this);
+
+            // The adapter, columns and data source belong to the unloaded definition.
+            this.tableDefinition = null;
+            this.dataSourceAdapter = null;
+            this.fieldDescriptors = null;
+            this.dataSource = null;
         }
 
         private void DataManager_DataSourceChanged(object sender, DataSourceChangedEventArgs e)
@@ -642,8 +650,9 @@ namespace Telerik.Windows.Controls.Core.Data
                     else
                         list = sender as IList;
 
+                    // A view's index is its own; the records follow the source collection.
                     if (list != null)
-                        this.AddNewRecord(list[e.NewStartingIndex], e.NewStartingIndex);
+                        this.AddNewRecord(e.NewItems[0], collectionView != null ? list.IndexOf(e.NewItems[0]) : e.NewStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Move:
                     this.MoveRecord(e.OldStartingIndex, e.NewStartingIndex);

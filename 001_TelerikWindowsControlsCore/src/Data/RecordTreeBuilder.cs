@@ -75,6 +75,8 @@ namespace Telerik.Windows.Controls.Core.Data
 
         IList<TElement> GetListFromEnumerable(IEnumerable data)
         {
+            this.dataListIsCopy = false;
+
             if (data is ICollectionView)
                 data = ((ICollectionView)data).SourceCollection;
 

@@ -172,7 +172,7 @@ namespace Telerik.Windows.Controls.Core.Data
                 }
             }
 
-            if (this.type != typeof(string))
+            if (this.type != typeof(string) && value != null)
             {
                 object result = this.GetValueFromString(value);
                 if (result != null)

@@ -86,7 +86,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         /// <returns>A string that represents the <see cref="AggregateResult.Value"/></returns>
         public override string ToString()
         {
-            return this.Value.ToString();
+            return System.Convert.ToString(this.Value, System.Globalization.CultureInfo.CurrentCulture);
         }
         private void OnPropertyChanged(PropertyChangedEventArgs e)
         {

@@ -82,7 +82,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
             }
 
             //Check for removal of recordeds in the listView
-            if (recordToBeRemoved != null)
+            if (recordToBeRemoved is GroupRecord)
                 recordList2.Add(recordToBeRemoved as GroupRecord);
 
             return recordList2;

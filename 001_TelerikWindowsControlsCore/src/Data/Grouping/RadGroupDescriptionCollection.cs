@@ -12,6 +12,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
         protected override void SetItem(int index, RadGroupDescription item)
         {
+            ClearParentGroup(base[index]);
             base.SetItem(index, item);
             RecalculateParents(index - 1);
         }
