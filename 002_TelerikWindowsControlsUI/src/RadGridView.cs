@@ -10,6 +10,7 @@
  * sample data.
  */
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Windows;
@@ -398,17 +399,18 @@ namespace Telerik.Windows.Controls.UI
                 // Starts the depth-first walk from the root table's relations. For example, a
                 // Customers table related to Orders, and Orders related to OrderDetails, yields
                 // the levels Customers, Orders, OrderDetails.
-                this.BuildChildDataSetDefinitions(this.TableDefinition, dataTable.ChildRelations);
+                this.BuildChildDataSetDefinitions(this.TableDefinition, dataTable.ChildRelations, new List<DataTable> { dataTable });
             }
         }
 
         /// <summary>
         /// Each DataRelation in the collection becomes a child definition under the given
-        /// definition, and the walk then descends into the child table's own relations. Siblings
+        /// definition, and the walk then descends into the child table's own relations, unless that
+        /// table is already on the walk's path, as with a self relation or a cycle. Siblings
         /// are therefore added in relation order, and each subtree is complete before the next
         /// sibling starts.
         /// </summary>
-        private void BuildChildDataSetDefinitions(TableDefinition definition, DataRelationCollection childRelations)
+        private void BuildChildDataSetDefinitions(TableDefinition definition, DataRelationCollection childRelations, List<DataTable> tablesOnPath)
         {
             for (int i = 0; i < childRelations.Count; i++)
             {
@@ -432,7 +434,8 @@ namespace Telerik.Windows.Controls.UI
                 // before the child's own children exist.
                 definition.OnTableDefinitionCreated(new TableDefinitionCreatedEventArgs(childDefintion));
 
-                BuildChildDataSetDefinitions(childDefintion, childRelations[i].ChildTable.ChildRelations);
+                if (!tablesOnPath.Contains(childRelations[i].ChildTable))
+                    BuildChildDataSetDefinitions(childDefintion, childRelations[i].ChildTable.ChildRelations, new List<DataTable>(tablesOnPath) { childRelations[i].ChildTable });
             }
         }
 
