@@ -246,6 +246,9 @@ namespace Telerik.Windows.Controls.UI
 
         private Record FindNextCurrentRecord(Record row, Key key)
         {
+            if (row == null)
+                return null;
+
             IList<Record> rows = this.RecordManager.Records;
             GroupRecord rowGroup = row.ParentGroup;
 
