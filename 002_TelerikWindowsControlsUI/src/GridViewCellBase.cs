@@ -47,7 +47,10 @@ namespace Telerik.Windows.Controls.UI
                 {
                     this.UnhookFieldEvents();
                     this.field = value;
-                    this.HookFieldEvents();
+                    if (this.field != null)
+                    {
+                        this.HookFieldEvents();
+                    }
                 }
             }
         }        
