@@ -18,7 +18,10 @@ namespace Telerik.Windows.Controls.UI
         {
             get
             {
-                return this.RecordManager.TableDefinition;
+                if (this.RecordManager != null)
+                    return this.RecordManager.TableDefinition;
+
+                return null;
             }
         }
 
@@ -32,6 +35,7 @@ namespace Telerik.Windows.Controls.UI
             if (owner.RecordManager == null)
             {
                 owner.RecordManager = UI.GridView.DesignTimeDB.CreateRecordManager();
+                return;
             }
 
             if (owner.RecordManager.TableDefinition == null)
