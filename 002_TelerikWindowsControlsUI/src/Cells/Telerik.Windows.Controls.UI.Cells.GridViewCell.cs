@@ -306,10 +306,12 @@ namespace Telerik.Windows.Controls.UI.Cells {
         }
 
         protected override void OnLostFocus( RoutedEventArgs e ) {
+            base.OnLostFocus( e );
             FocusManager.SetIsFocusScope( this, false );
         }
 
         protected override void OnPreviewMouseDoubleClick( MouseButtonEventArgs e ) {
+            base.OnPreviewMouseDoubleClick( e );
             this.GridViewCellMouseDoubleClickHandler();
         }
 
