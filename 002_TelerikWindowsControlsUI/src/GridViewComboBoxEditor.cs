@@ -32,7 +32,7 @@ namespace Telerik.Windows.Controls.UI
 
             this.BindLookupDataProperties(comboBoxEditor);
             comboBoxEditor.IsEditable = true;
-            comboBoxEditor.IsReadOnly = false;
+            comboBoxEditor.IsReadOnly = true;
 
             Binding textBinding = new Binding("Value");
             textBinding.Mode = BindingMode.OneWay;
