@@ -86,16 +86,21 @@ namespace Telerik.Windows.Controls.UI
             }
         }
         
+        private Record subscribedRecord;
+
         /// <summary>
-        /// IsExpanded is copied only from container records. The handler is removed before it is
-        /// added, so assigning the same record again does not subscribe it twice.
+        /// IsExpanded is copied only from container records. The handler is removed from the
+        /// record subscribed before it is added, so a row given another record stops following the
+        /// old one, and assigning the same record again does not subscribe it twice.
         /// </summary>
         protected override void OnRecordChanged()
         {
             IContainerRecord record = this.Record as IContainerRecord;
             if (record != null)
                 this.IsExpanded = record.IsExpanded;
-            this.Record.PropertyChanged -= new PropertyChangedEventHandler(Record_PropertyChanged);
+            if (this.subscribedRecord != null)
+                this.subscribedRecord.PropertyChanged -= new PropertyChangedEventHandler(Record_PropertyChanged);
+            this.subscribedRecord = this.Record;
             this.Record.PropertyChanged += new PropertyChangedEventHandler(Record_PropertyChanged);
             base.OnRecordChanged();
         }
