@@ -30,7 +30,7 @@ namespace Telerik.Windows.Controls.UI
             DependencyProperty.Register("ShowGroupPanel", typeof(bool), typeof(GridViewItemsControl),new UIPropertyMetadata(true)); 
 
         public static readonly DependencyProperty VisibleRowsHeightProperty =
-           DependencyProperty.Register("VisibleRowsHeigth", typeof(double), typeof(GridViewItemsControl), new UIPropertyMetadata(0.0));
+           DependencyProperty.Register("VisibleRowsHeight", typeof(double), typeof(GridViewItemsControl), new UIPropertyMetadata(0.0));
 
         public static readonly DependencyProperty VisibleColumnsWidthProperty =
           DependencyProperty.Register("VisibleColumnsWidth", typeof(double), typeof(GridViewItemsControl), new UIPropertyMetadata(0.0));
