@@ -311,7 +311,6 @@ namespace Telerik.Windows.Controls.UI.Cells {
         }
 
         protected override void OnPreviewMouseDoubleClick( MouseButtonEventArgs e ) {
-            base.OnPreviewMouseDoubleClick( e );
             this.GridViewCellMouseDoubleClickHandler();
         }
 
