@@ -113,19 +113,6 @@ namespace Telerik.Windows.Controls.UI
             this.Loaded += new RoutedEventHandler(GridViewBackground_Loaded);
             this.Unloaded += new RoutedEventHandler(GridViewBackground_Unloaded);
 
-            // In the designer there is no parent grid to listen to, so the collection
-            // subscriptions are skipped there.
-            if (!DesignerProperties.GetIsInDesignMode(this))
-            {
-                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged +=
-                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
-                // Subscribing through the interface works for any collection type that raises
-                // change notifications, whatever its concrete class.
-                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
-                collection.CollectionChanged +=
-                    new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
-            }
-
             base.OnInitialized(e);
         }
 
@@ -150,7 +137,7 @@ namespace Telerik.Windows.Controls.UI
         private void GridViewBackground_Unloaded(object sender, RoutedEventArgs e)
         {
             // New delegates are built for removal, which works because delegate equality compares
-            // target and method, so the handlers added in OnInitialized are detached.
+            // target and method, so the handlers added in Loaded are detached.
             if (this.ParentDataControl != null)
             {
                 ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged -=
@@ -166,6 +153,20 @@ namespace Telerik.Windows.Controls.UI
 
         private void GridViewBackground_Loaded(object sender, RoutedEventArgs e)
         {
+            // In the designer there is no parent grid to listen to, so the collection
+            // subscriptions are skipped there. Unloaded detaches them, so each load attaches them
+            // again, to the grid the control is in now, if it is in one.
+            if (!DesignerProperties.GetIsInDesignMode(this) && this.ParentDataControl != null)
+            {
+                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged +=
+                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
+                // Subscribing through the interface works for any collection type that raises
+                // change notifications, whatever its concrete class.
+                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
+                collection.CollectionChanged +=
+                    new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
+            }
+
             // Without an owning items control there is no converter or record manager yet, so
             // binding waits for a later call.
             if (this.ParentItemsControl == null)
