@@ -231,7 +231,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 // Assigning the field descriptors regenerates the containers, and each new
                 // container passes through PrepareContainerForItemOverride.
-                this.ItemsSource = this.ParentDataControl.FieldDescriptors; // don't use IList, as the items are generated lazily
+                this.ItemsSource = owner.RecordManager.TableDefinition.FieldDescriptors; // don't use IList, as the items are generated lazily
 
                 // These run after ItemsSource is set, so the frozen holder and the indent grid are
                 // rebuilt on every rebind.
