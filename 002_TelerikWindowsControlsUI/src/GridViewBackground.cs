@@ -269,7 +269,7 @@ namespace Telerik.Windows.Controls.UI
 
             for (int i = 0; i < this.ParentDataControl.GroupDescriptions.Count(); i++)
             {
-                AddIndentItem(indentGrid, i);
+                AddIndentItem(indentGrid, indentGrid.ColumnDefinitions.Count);
             }
 
             // Forcing a layout pass makes indentGrid.ActualWidth reflect the cells just added
@@ -280,8 +280,8 @@ namespace Telerik.Windows.Controls.UI
         }
 
         /// <summary>
-        /// Each indent cell goes in its own auto-sized column, with Grid.Column set to the group
-        /// index and a fixed width of 20.
+        /// Each indent cell goes in its own auto-sized column, with Grid.Column set to the index
+        /// of that column, after the expander column if there is one, and a fixed width of 20.
         /// </summary>
         private static void AddIndentItem(Grid indentGrid, int index)
         {
