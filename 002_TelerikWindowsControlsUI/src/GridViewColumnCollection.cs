@@ -2,6 +2,7 @@ using System.Windows;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using Telerik.Windows.Controls.Core.Data;
 using Telerik.Windows.Controls.Core;
 
@@ -74,7 +75,7 @@ namespace Telerik.Windows.Controls.UI
 			if (this.owner == null)
 				return;
 
-			foreach (GridViewDataColumn dataColumn in this)
+			foreach (GridViewDataColumn dataColumn in this.OfType<GridViewDataColumn>())
 			{
 				this.SetColumnAppearanceProperties(dataColumn);
 			}
