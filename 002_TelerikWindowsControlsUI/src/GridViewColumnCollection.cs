@@ -66,7 +66,7 @@ namespace Telerik.Windows.Controls.UI
 			if (DependencyPropertyHelper.GetValueSource(dataColumn, property).BaseValueSource == BaseValueSource.Default
 				&& DependencyPropertyHelper.GetValueSource(this.owner, sourceProperty).BaseValueSource != BaseValueSource.Default)
 
-				dataColumn.SetValue(property, this.owner.GetValue(sourceProperty));
+				dataColumn.SetCurrentValue(property, this.owner.GetValue(sourceProperty));
 		}
 
 		internal void RefreshColumnAppearance()

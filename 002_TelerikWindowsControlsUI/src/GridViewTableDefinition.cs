@@ -69,26 +69,26 @@ namespace Telerik.Windows.Controls.UI
 
             // BaseValueSource.Default means no style, template, binding or local value has set the
             // property, so the grid's value is applied only then and a brush set on the column
-            // wins. Once assigned here the value source becomes Local, so later calls leave the
-            // column as it is even if the grid's value changes.
+            // wins. The value is assigned as a current value, so the source stays Default and
+            // later calls apply the grid's new value.
             if (DependencyPropertyHelper.GetValueSource(dataColumn, GridViewColumn.BackgroundProperty).BaseValueSource == BaseValueSource.Default)
             {
-                dataColumn.Background = this.OwnerDataControl.ColumnBackground;
+                dataColumn.SetCurrentValue(GridViewColumn.BackgroundProperty, this.OwnerDataControl.ColumnBackground);
             }
             
             if (DependencyPropertyHelper.GetValueSource(dataColumn, GridViewColumn.VerticalGridlinesBrushProperty).BaseValueSource == BaseValueSource.Default)
             {
-                dataColumn.VerticalGridlinesBrush = this.OwnerDataControl.VerticalGridlinesBrush;
+                dataColumn.SetCurrentValue(GridViewColumn.VerticalGridlinesBrushProperty, this.OwnerDataControl.VerticalGridlinesBrush);
             }           
 			
             if (DependencyPropertyHelper.GetValueSource(dataColumn, GridViewColumn.VerticalGridlinesThicknessProperty).BaseValueSource == BaseValueSource.Default)
             {
-                dataColumn.VerticalGridlinesThickness = this.OwnerDataControl.VerticalGridlinesThickness;
+                dataColumn.SetCurrentValue(GridViewColumn.VerticalGridlinesThicknessProperty, this.OwnerDataControl.VerticalGridlinesThickness);
             }
             
             if (DependencyPropertyHelper.GetValueSource(dataColumn, GridViewColumn.VerticalGridLinesVisibilityProperty).BaseValueSource == BaseValueSource.Default)
             {
-                dataColumn.VerticalGridLinesVisibility = this.OwnerDataControl.VerticalGridLinesVisibility;
+                dataColumn.SetCurrentValue(GridViewColumn.VerticalGridLinesVisibilityProperty, this.OwnerDataControl.VerticalGridLinesVisibility);
             }
         }
 
