@@ -116,7 +116,7 @@ namespace Telerik.Windows.Controls.UI
 			headerCell.Placement = GridViewHeaderCellPlacement.GridViewGroupPanel;
 
 			string propertyName = item.PropertyName;
-			GridViewDataColumn gridViewDataColumn = this.GetGridViewColumn(propertyName);
+			GridViewDataColumn gridViewDataColumn = this.GetGridViewColumn(propertyName) ?? new GridViewDataColumn();
 			// assign UniqueName because it is assigned only to visible columns
 			gridViewDataColumn.UniqueName = propertyName;
 			Field field = new Field(null, gridViewDataColumn);
