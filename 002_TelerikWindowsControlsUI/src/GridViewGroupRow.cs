@@ -46,7 +46,7 @@ namespace Telerik.Windows.Controls.UI
         int indexInGroup;
         /// <summary>
         /// Panel whose refresh event this row subscribes to in OnApplyTemplate; the handler is
-        /// removed on Unloaded.
+        /// removed on Unloaded and added again on Loaded.
         /// </summary>
         private VirtualizingPanelBase parentVirtualizingPanel = null;
 
@@ -171,6 +171,13 @@ namespace Telerik.Windows.Controls.UI
             Binding b = IsExpandedProperty.CreateBindingObject(BindingMode.TwoWay, (GroupRecord)this.Record);
             b.Path.Path = "IsExpanded";
             SetBinding(IsExpandedProperty, b);
+
+            // Unloaded removed the panel's refresh handler: add it again, once.
+            if (this.parentVirtualizingPanel != null)
+            {
+                this.parentVirtualizingPanel.OnGroupBoundsCacheRefreshed -= new EventHandler(GridViewGroupRow_OnGroupBoundsCacheRefreshed);
+                this.parentVirtualizingPanel.OnGroupBoundsCacheRefreshed += new EventHandler(GridViewGroupRow_OnGroupBoundsCacheRefreshed);
+            }
 
             RenderSpecialColumns();
         }
