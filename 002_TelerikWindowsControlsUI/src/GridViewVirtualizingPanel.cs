@@ -450,7 +450,7 @@ namespace Telerik.Windows.Controls.UI
             if (expanderRow !=null)
             {
                 //it blocks double cache update cached through UpdatePhysicalHeightFromChild for croup rows
-                if (!(itemIndex < -1))
+                if (!(itemIndex < 0))
                 {
                     if ((expanderRow.Record as IContainerRecord).IsExpanded)
                     {
