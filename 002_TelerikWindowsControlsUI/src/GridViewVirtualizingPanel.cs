@@ -478,6 +478,8 @@ namespace Telerik.Windows.Controls.UI
                     if (row.IsExpanded)
                     {
                         currentIndex += GetCurrentIndex(row.GroupVirtualizingPanel.Children, expanderRow);
+                        if (expanderRow.IsDescendantOf(row))
+                            break;
                     }
                 }
                 else
