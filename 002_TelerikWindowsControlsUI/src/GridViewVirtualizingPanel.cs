@@ -163,7 +163,7 @@ namespace Telerik.Windows.Controls.UI
             if (this.VerticalOffset < this.ExtentHeight - this.ViewportHeight)
             {
                 //if you scroll more that the amount beneath you, set the VerticalOffset to the last value.
-                if (this.VerticalOffset + this.ViewportHeight > this.ExtentHeight)
+                if (this.VerticalOffset + this.ViewportHeight > this.ExtentHeight - this.ViewportHeight)
                 {
                     this.SetVerticalOffset(this.ExtentHeight - this.ViewportHeight);
                 }
