@@ -514,7 +514,7 @@ namespace Telerik.Windows.Controls.UI
                     if (current != 0)
                     {
                         ret.First = current;
-                        ret.Second = this.GroupBoundsCache[current].Second;
+                        ret.Second = this.GroupBoundsCache[current].Second - this.GroupBoundsCache[current].First;
                     }
                     else
                     {
