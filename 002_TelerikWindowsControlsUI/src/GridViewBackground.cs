@@ -113,19 +113,6 @@ namespace Telerik.Windows.Controls.UI
             this.Loaded += new RoutedEventHandler(GridViewBackground_Loaded);
             this.Unloaded += new RoutedEventHandler(GridViewBackground_Unloaded);
 
-            // In the designer there is no parent grid to listen to, so the collection
-            // subscriptions are skipped there.
-            if (!DesignerProperties.GetIsInDesignMode(this))
-            {
-                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged +=
-                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
-                // Subscribing through the interface works for any collection type that raises
-                // change notifications, whatever its concrete class.
-                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
-                collection.CollectionChanged +=
-                    new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
-            }
-
             base.OnInitialized(e);
         }
 
@@ -150,7 +137,7 @@ namespace Telerik.Windows.Controls.UI
         private void GridViewBackground_Unloaded(object sender, RoutedEventArgs e)
         {
             // New delegates are built for removal, which works because delegate equality compares
-            // target and method, so the handlers added in OnInitialized are detached.
+            // target and method, so the handlers added in Loaded are detached.
             if (this.ParentDataControl != null)
             {
                 ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged -=
@@ -166,6 +153,20 @@ namespace Telerik.Windows.Controls.UI
 
         private void GridViewBackground_Loaded(object sender, RoutedEventArgs e)
         {
+            // In the designer there is no parent grid to listen to, so the collection
+            // subscriptions are skipped there. Unloaded detaches them, so each load attaches them
+            // again, to the grid the control is in now, if it is in one.
+            if (!DesignerProperties.GetIsInDesignMode(this) && this.ParentDataControl != null)
+            {
+                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged +=
+                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
+                // Subscribing through the interface works for any collection type that raises
+                // change notifications, whatever its concrete class.
+                INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
+                collection.CollectionChanged +=
+                    new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
+            }
+
             // Without an owning items control there is no converter or record manager yet, so
             // binding waits for a later call.
             if (this.ParentItemsControl == null)
@@ -230,7 +231,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 // Assigning the field descriptors regenerates the containers, and each new
                 // container passes through PrepareContainerForItemOverride.
-                this.ItemsSource = this.ParentDataControl.FieldDescriptors; // don't use IList, as the items are generated lazily
+                this.ItemsSource = owner.RecordManager.TableDefinition.FieldDescriptors; // don't use IList, as the items are generated lazily
 
                 // These run after ItemsSource is set, so the frozen holder and the indent grid are
                 // rebuilt on every rebind.
@@ -268,7 +269,7 @@ namespace Telerik.Windows.Controls.UI
 
             for (int i = 0; i < this.ParentDataControl.GroupDescriptions.Count(); i++)
             {
-                AddIndentItem(indentGrid, i);
+                AddIndentItem(indentGrid, indentGrid.ColumnDefinitions.Count);
             }
 
             // Forcing a layout pass makes indentGrid.ActualWidth reflect the cells just added
@@ -279,8 +280,8 @@ namespace Telerik.Windows.Controls.UI
         }
 
         /// <summary>
-        /// Each indent cell goes in its own auto-sized column, with Grid.Column set to the group
-        /// index and a fixed width of 20.
+        /// Each indent cell goes in its own auto-sized column, with Grid.Column set to the index
+        /// of that column, after the expander column if there is one, and a fixed width of 20.
         /// </summary>
         private static void AddIndentItem(Grid indentGrid, int index)
         {

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using Telerik.Windows.Controls.Core.Data;
 using Telerik.Windows.Controls.Core;
 
@@ -65,7 +66,7 @@ namespace Telerik.Windows.Controls.UI
 			if (DependencyPropertyHelper.GetValueSource(dataColumn, property).BaseValueSource == BaseValueSource.Default
 				&& DependencyPropertyHelper.GetValueSource(this.owner, sourceProperty).BaseValueSource != BaseValueSource.Default)
 
-				dataColumn.SetValue(property, this.owner.GetValue(sourceProperty));
+				dataColumn.SetCurrentValue(property, this.owner.GetValue(sourceProperty));
 		}
 
 		internal void RefreshColumnAppearance()
@@ -74,7 +75,7 @@ namespace Telerik.Windows.Controls.UI
 			if (this.owner == null)
 				return;
 
-			foreach (GridViewDataColumn dataColumn in this)
+			foreach (GridViewDataColumn dataColumn in this.OfType<GridViewDataColumn>())
 			{
 				this.SetColumnAppearanceProperties(dataColumn);
 			}

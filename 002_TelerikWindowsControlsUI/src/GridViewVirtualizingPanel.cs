@@ -163,7 +163,7 @@ namespace Telerik.Windows.Controls.UI
             if (this.VerticalOffset < this.ExtentHeight - this.ViewportHeight)
             {
                 //if you scroll more that the amount beneath you, set the VerticalOffset to the last value.
-                if (this.VerticalOffset + this.ViewportHeight > this.ExtentHeight)
+                if (this.VerticalOffset + this.ViewportHeight > this.ExtentHeight - this.ViewportHeight)
                 {
                     this.SetVerticalOffset(this.ExtentHeight - this.ViewportHeight);
                 }
@@ -450,7 +450,7 @@ namespace Telerik.Windows.Controls.UI
             if (expanderRow !=null)
             {
                 //it blocks double cache update cached through UpdatePhysicalHeightFromChild for croup rows
-                if (!(itemIndex < -1))
+                if (!(itemIndex < 0))
                 {
                     if ((expanderRow.Record as IContainerRecord).IsExpanded)
                     {
@@ -478,6 +478,8 @@ namespace Telerik.Windows.Controls.UI
                     if (row.IsExpanded)
                     {
                         currentIndex += GetCurrentIndex(row.GroupVirtualizingPanel.Children, expanderRow);
+                        if (expanderRow.IsDescendantOf(row))
+                            break;
                     }
                 }
                 else
