@@ -165,11 +165,11 @@ namespace Telerik.Windows.Controls.UI
 
         /// <summary>
         /// Share of the range already covered. With Minimum 0, Maximum 200 and Value 50 this gives
-        /// 50 / 200 = 0.25, and GetRightRatio then gives 0.75.
+        /// 50 / 200 = 0.25, and GetRightRatio then gives 0.75. An empty range counts as covered.
         /// </summary>
         internal double GetLeftRatio()
         {
-            return (Value - Minimum) / GetRange();
+            return GetRange() == 0 ? 1 : (Value - Minimum) / GetRange();
         }
 
         internal double GetRightRatio()
