@@ -1665,9 +1665,9 @@ namespace Telerik.Windows.Controls.UI
             double newValue = (double)value;
 
             if (newValue < 0.0)
-                return 0;
+                return 0d;
             else if (newValue > 1.0)
-                return 1;
+                return 1d;
 
             return newValue;
         }
