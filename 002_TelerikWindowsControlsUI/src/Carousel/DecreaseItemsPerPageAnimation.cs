@@ -80,14 +80,14 @@ namespace Telerik.Windows.Controls.UI.Carousel
             {
                 PathAnimationData animationData = RadCarouselPanel.GetPathAnimationData(item.Child);
                 RadCarouselPanel.SetPathFraction(item.Child, animationData.AnimationEndFraction);
-                PathAnimation.RecalculateItemPosition(item.Child, this.AnimationPath);
+                UpdateItemTransforms(item.Child);
             }
 
             foreach (ChildIndexPair item in this.itemsToExit)
             {
                 PathAnimationData animationData = RadCarouselPanel.GetPathAnimationData(item.Child);
                 RadCarouselPanel.SetPathFraction(item.Child, animationData.AnimationEndFraction);
-                PathAnimation.RecalculateItemPosition(item.Child, this.AnimationPath);
+                UpdateItemTransforms(item.Child);
             }
         }
         public override List<ChildIndexPair> GetItemsToRemoveAfterAnimation()

@@ -217,7 +217,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
             {
                 PathAnimationData data = RadCarouselPanel.GetPathAnimationData(item.Child);
                 RadCarouselPanel.SetPathFraction(item.Child, data.AnimationEndFraction);
-                RecalculateItemPosition(item.Child, this.AnimationPath);
+                this.UpdateItemTransforms(item.Child);
             }
         }
 

@@ -149,14 +149,14 @@ namespace Telerik.Windows.Controls.UI.Carousel
                 // The final fraction is set to the stored end fraction, not left at the last
                 // Animate step, and the item's position is then recalculated from it.
                 RadCarouselPanel.SetPathFraction(item.Child, data.AnimationEndFraction);
-                PathAnimation.RecalculateItemPosition(item.Child, this.AnimationPath);
+                this.UpdateItemTransforms(item.Child);
             }
 
             foreach (ChildIndexPair item in this.itemsToEnter)
             {
                 PathAnimationData data = RadCarouselPanel.GetPathAnimationData(item.Child);
                 RadCarouselPanel.SetPathFraction(item.Child, data.AnimationEndFraction);
-                PathAnimation.RecalculateItemPosition(item.Child, this.AnimationPath);
+                this.UpdateItemTransforms(item.Child);
             }
         }
 
