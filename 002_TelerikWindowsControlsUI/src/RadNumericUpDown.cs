@@ -381,9 +381,9 @@ namespace Telerik.Windows.Controls.UI
             double result;
 
             if (this.textBox.Text != "-")
-            if (!double.TryParse(this.textBox.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            if (!double.TryParse(this.textBox.Text, NumberStyles.Any, this.NumberFormatInfo, out result))
             {
-                this.SetContentWithoutFormating(result.ToString());
+                this.SetContentWithoutFormating(this.Value.ToString(this.NumberFormatInfo));
             }     
 
             switch (key)
