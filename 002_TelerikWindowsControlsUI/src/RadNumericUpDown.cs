@@ -260,7 +260,8 @@ namespace Telerik.Windows.Controls.UI
                     decimalDigits = this.NumberFormatInfo.NumberDecimalDigits;
                     break;
                 case ValueFormat.Percentage:
-                    decimalDigits = this.NumberFormatInfo.PercentDecimalDigits;
+                    // The value is shown times 100, so it keeps two more digits than are shown.
+                    decimalDigits = this.NumberFormatInfo.PercentDecimalDigits + 2;
                     break;
             }
 
