@@ -448,6 +448,10 @@ namespace Telerik.Windows.Controls.UI
                             return true;
                         }
                     }
+                    else
+                    {
+                        return true;
+                    }
                     break;
                 case Key.End:
                 case Key.Home:
