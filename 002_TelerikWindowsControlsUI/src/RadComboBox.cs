@@ -70,8 +70,13 @@ namespace Telerik.Windows.Controls.UI
                     {
                         if ((e.AddedItems.Count > 0) && (!this.autoCompleting))
                         {
-                            this.multiSelectDummy.Text = null;
+                            // The base sets the text box to the item; the dummy gives the whole text back.
+                            this.multiSelectDummy.Text = this.textBox.Text;
+                            this.multiSelectDummy.SelectionStart = this.textBox.SelectionStart;
+                            this.multiSelectDummy.SelectionLength = this.textBox.SelectionLength;
                             this.autoCompleting = true;
+                            base.OnSelectionChanged(e);
+                            this.multiSelectDummy.Text = null;
 
                             String text = GetItemText(e.AddedItems[0]);
                             TextBox box = new TextBox() { Text = text, SelectionStart = 0, SelectionLength = text.Length };
