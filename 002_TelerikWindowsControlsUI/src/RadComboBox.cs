@@ -630,7 +630,7 @@ namespace Telerik.Windows.Controls.UI
                 || (matchType == AutoCompleteMatchType.Exact && String.Compare(haystack, needle, true, CultureInfo.CurrentCulture) == 0);
         }
 
-        internal static String GetItemText(object item)
+        internal String GetItemText(object item)
         {
             DependencyObject textItem = item as DependencyObject;
 
@@ -641,27 +641,28 @@ namespace Telerik.Windows.Controls.UI
                 {
                     return text;
                 }
+            }
 
-                text = (string)textItem.GetValue(TextSearch.TextPathProperty);
-                if (!string.IsNullOrEmpty(text))
+            // TextPath is set on the combo box and names a member of each item.
+            string path = TextSearch.GetTextPath(this);
+            if (!string.IsNullOrEmpty(path))
+            {
+                List<string> paths = new List<string>(path.Split(new char[] { '.' }));
+                object value = item;
+                while (paths.Count > 0 && value != null)
                 {
-                    List<string> paths = new List<string>(text.Split(new char[] { '.' }));
-                    object value = item;
-                    while (paths.Count > 0 && value != null)
+                    if (value is XmlNode)
                     {
-                        if (value is XmlNode)
-                        {
-                            value = EvaluateMember(value, string.Join(".", paths.ToArray()));
-                            paths.Clear();
-                        }
-                        else
-                        {
-                            value = EvaluateMember(value, paths[0]);
-                            paths.RemoveAt(0);
-                        }
+                        value = EvaluateMember(value, string.Join(".", paths.ToArray()));
+                        paths.Clear();
                     }
-                    return (value == null) ? "" : value.ToString();
+                    else
+                    {
+                        value = EvaluateMember(value, paths[0]);
+                        paths.RemoveAt(0);
+                    }
                 }
+                return (value == null) ? "" : value.ToString();
             }
 
             object result = EvaluateMember(item, "Text");
