@@ -286,10 +286,7 @@ namespace Telerik.Windows.Controls.UI
         {
             if (this.Flags.HasCalendar)
             {
-                if (this.calendar.SelectedDate.HasValue)
-                {
-                    FormatAndApplyDate(this.calendar.SelectedDate);
-                }
+                FormatAndApplyDate(this.calendar.SelectedDate);
             }
         }
 
