@@ -155,10 +155,10 @@ namespace Telerik.Windows.Controls.UI
             // casing.
             string upperName = themeName.ToUpperInvariant();
             bool isLooseXaml = upperName.EndsWith(".XAML", StringComparison.Ordinal) && !upperName.StartsWith("PACK://", StringComparison.Ordinal);
-            // Matches only a backslash after ";component", and this check wins over the loose-file
-            // check. For example, "Asm;component\Themes\Blue.xaml" yields a theme named
+            // Matches a backslash or a slash after ";component", and this check wins over the
+            // loose-file check. For example, "Asm;component\Themes\Blue.xaml" yields a theme named
             // "Blue.xaml" with the location unchanged.
-            bool isComponentResource = upperName.Contains(";COMPONENT\\");
+            bool isComponentResource = upperName.Contains(";COMPONENT\\") || upperName.Contains(";COMPONENT/");
 
             if (isComponentResource)
             {
