@@ -19,7 +19,7 @@ namespace Telerik.Windows.Controls.UI.DatePicker.DateTimeParsing
             }
             else
             {
-                return this.date.Evaluate(newDate, formatInfo);
+                return newDate;
             }
         }
 
