@@ -90,25 +90,28 @@ namespace Telerik.Windows.Controls.UI.Carousel
         internal static double CalculateLength(PathFigure figure)
         {
             double length = 0;
+            Point previous = figure.StartPoint;
             foreach (PathSegment segment in figure.Segments)
             {
-                // Only line segments are measured; any other segment type throws.
+                // Only line segments are measured, each from where the one before ended; any other
+                // segment type throws.
                 if (segment is PolyLineSegment)
-                    length += CalculateLength(segment as PolyLineSegment, figure.StartPoint);
+                    length += CalculateLength(segment as PolyLineSegment, ref previous);
                 else if (segment is LineSegment)
-                    length += CalculateLength(segment as LineSegment);
+                    length += CalculateLength(segment as LineSegment, ref previous);
                 else
                     throw new InvalidOperationException("Segment is not supported");
             }
 
             return length;
         }
-        internal static double CalculateLength(LineSegment segment)
+        internal static double CalculateLength(LineSegment segment, ref Point startPoint)
         {
-            Vector vector = new Vector(segment.Point.X, segment.Point.Y);
+            Vector vector = Point.Subtract(segment.Point, startPoint);
+            startPoint = segment.Point;
             return vector.Length;
         }
-        internal static double CalculateLength(PolyLineSegment segment, Point startPoint)
+        internal static double CalculateLength(PolyLineSegment segment, ref Point startPoint)
         {
             Point previous = startPoint;
             double length = 0;
@@ -123,6 +126,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
                 previous = current;
             }
 
+            startPoint = previous;
             return length;
         }
         public ControlPoint FindLeftNearestControlPoint(double pathFraction)
