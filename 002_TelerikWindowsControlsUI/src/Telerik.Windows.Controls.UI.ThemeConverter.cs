@@ -70,7 +70,7 @@ namespace Telerik.Windows.Controls.UI
 
         public override bool CanConvertTo( ITypeDescriptorContext context, Type destinationType )
         {
-            if( destinationType == typeof( Theme ) )
+            if( destinationType == typeof( string ) )
                 return true;
             else
                 return base.CanConvertTo( context, destinationType );
