@@ -34,7 +34,9 @@ namespace Telerik.Windows.Controls.UI
 
             if (changedEventArgs.NewValue is Theme)
             {
-                (targetElement as IThemable).ResetTheme(targetElement);
+                IThemable themable = targetElement as IThemable;
+                if (themable != null)
+                    themable.ResetTheme(targetElement);
 
                 Theme theme = changedEventArgs.NewValue as Theme;
                 targetElement.Resources = theme.Resources;
