@@ -260,7 +260,8 @@ namespace Telerik.Windows.Controls.UI
                     decimalDigits = this.NumberFormatInfo.NumberDecimalDigits;
                     break;
                 case ValueFormat.Percentage:
-                    decimalDigits = this.NumberFormatInfo.PercentDecimalDigits;
+                    // The value is shown times 100, so it keeps two more digits than are shown.
+                    decimalDigits = this.NumberFormatInfo.PercentDecimalDigits + 2;
                     break;
             }
 
@@ -381,9 +382,9 @@ namespace Telerik.Windows.Controls.UI
             double result;
 
             if (this.textBox.Text != "-")
-            if (!double.TryParse(this.textBox.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out result))
+            if (!double.TryParse(this.textBox.Text, NumberStyles.Any, this.NumberFormatInfo, out result))
             {
-                this.SetContentWithoutFormating(result.ToString());
+                this.SetContentWithoutFormating(this.Value.ToString(this.NumberFormatInfo));
             }     
 
             switch (key)
@@ -446,6 +447,10 @@ namespace Telerik.Windows.Controls.UI
                         {
                             return true;
                         }
+                    }
+                    else
+                    {
+                        return true;
                     }
                     break;
                 case Key.End:
