@@ -47,10 +47,7 @@ namespace Telerik.Windows.Controls.UI
                 {
                     this.UnhookFieldEvents();
                     this.field = value;
-                    if (this.field != null)
-                    {
-                        this.HookFieldEvents();
-                    }
+                    this.HookFieldEvents();
                 }
             }
         }        
@@ -90,18 +87,18 @@ namespace Telerik.Windows.Controls.UI
         private void RadItem_Loaded(object sender, RoutedEventArgs e)
         {
             this.UnhookFieldEvents();
-            if (this.field != null)
-            {
-                this.HookFieldEvents();
-            }
+            this.HookFieldEvents();
         }
 
         private void HookFieldEvents()
         {
-            this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
-            // Content holds the formatted value, not the raw one, and is refreshed both
-            // here and in field_PropertyChanged.
-            this.Content = this.ApplyFormatExpression(this.field.Value);
+            if (this.field != null)
+            {
+                this.field.PropertyChanged += new PropertyChangedEventHandler(field_PropertyChanged);
+                // Content holds the formatted value, not the raw one, and is refreshed both
+                // here and in field_PropertyChanged.
+                this.Content = this.ApplyFormatExpression(this.field.Value);
+            }
         }
 
         private void RadItem_Unloaded(object sender, RoutedEventArgs e)

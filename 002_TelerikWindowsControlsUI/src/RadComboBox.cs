@@ -45,9 +45,7 @@ namespace Telerik.Windows.Controls.UI
                 {
                     if (this.AutoCompleteMode == AutoCompleteMode.MultipleAutoComplete)
                     {
-                        this.multiSelectDummy.Text = this.textBox.Text;
-                        this.multiSelectDummy.SelectionStart = this.textBox.SelectionStart;
-                        this.multiSelectDummy.SelectionLength = this.textBox.SelectionLength;
+                        this.SaveTextToMultiSelectDummy();
                     }
                     base.OnSelectionChanged(e);
                 }
@@ -71,9 +69,7 @@ namespace Telerik.Windows.Controls.UI
                         if ((e.AddedItems.Count > 0) && (!this.autoCompleting))
                         {
                             // The base sets the text box to the item; the dummy gives the whole text back.
-                            this.multiSelectDummy.Text = this.textBox.Text;
-                            this.multiSelectDummy.SelectionStart = this.textBox.SelectionStart;
-                            this.multiSelectDummy.SelectionLength = this.textBox.SelectionLength;
+                            this.SaveTextToMultiSelectDummy();
                             this.autoCompleting = true;
                             base.OnSelectionChanged(e);
                             this.multiSelectDummy.Text = null;
@@ -268,6 +264,14 @@ namespace Telerik.Windows.Controls.UI
                 string before = this.textBox.Text.Substring(0, Math.Min(this.textBox.SelectionStart, this.textBox.Text.Length));
                 this.currentMultiItem = before.Split(this.AutoCompleteSeparators.ToArray()).Length - 1;
             }
+        }
+
+        // The dummy keeps the whole multi-item text while the base selection change overwrites the box.
+        private void SaveTextToMultiSelectDummy()
+        {
+            this.multiSelectDummy.Text = this.textBox.Text;
+            this.multiSelectDummy.SelectionStart = this.textBox.SelectionStart;
+            this.multiSelectDummy.SelectionLength = this.textBox.SelectionLength;
         }
 
         private void CopyFromRealToDummy(TextBox box)

@@ -650,9 +650,10 @@ namespace Telerik.Windows.Controls.Core.Data
                     else
                         list = sender as IList;
 
-                    // A view's index is its own; the records follow the source collection.
+                    // A view's index is its own; -1 lets the record builder find the item in the
+                    // source collection, which the records follow.
                     if (list != null)
-                        this.AddNewRecord(e.NewItems[0], collectionView != null ? list.IndexOf(e.NewItems[0]) : e.NewStartingIndex);
+                        this.AddNewRecord(e.NewItems[0], collectionView != null ? -1 : e.NewStartingIndex);
                     break;
                 case NotifyCollectionChangedAction.Move:
                     this.MoveRecord(e.OldStartingIndex, e.NewStartingIndex);
