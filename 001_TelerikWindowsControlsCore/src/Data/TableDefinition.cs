@@ -31,7 +31,7 @@ namespace Telerik.Windows.Controls.Core.Data
         private DependencyObject owner;
 
         private bool definitionDataInitialized;
-        private PropertyChangedEventHandler propertyChanged2;
+        private PropertyChangedEventHandler propertyChanged;
 
         /// <summary>
         /// Occurs when DataSource has been changed.
@@ -561,20 +561,20 @@ namespace Telerik.Windows.Controls.Core.Data
         {
             add
             {
-                this.propertyChanged2 += value;
+                this.propertyChanged += value;
             }
 
             remove
             {
-                this.propertyChanged2 -= value;
+                this.propertyChanged -= value;
             }
         }
 
         private void NotifyPropertyChanged(string property)
         {
-            if (this.propertyChanged2 != null)
+            if (this.propertyChanged != null)
             {
-                this.propertyChanged2(this, new PropertyChangedEventArgs(property));
+                this.propertyChanged(this, new PropertyChangedEventArgs(property));
             }
         }
     }
