@@ -387,7 +387,7 @@ namespace Telerik.Windows.Controls.Core.Data
         {
             get
             {
-                return this.previewDataRecordCreate != null; ;
+                return this.previewDataRecordCreate != null;
             }
         }
 
