@@ -42,7 +42,7 @@ namespace Telerik.Windows.Controls.Core.Data
                 }
                 if (this.realRecords is INotifyPropertyChanged)
                 {
-                    ((INotifyPropertyChanged)this.realRecords).PropertyChanged -= this.VirtualizingRowCollection_PropertyChanged;
+                    ((INotifyPropertyChanged)this.realRecords).PropertyChanged -= this.VirtualizingRecordCollection_PropertyChanged;
                 }
 
                 this.realRecords = value;
@@ -53,7 +53,7 @@ namespace Telerik.Windows.Controls.Core.Data
                 }
                 if (this.realRecords is INotifyPropertyChanged)
                 {
-                    ((INotifyPropertyChanged)this.realRecords).PropertyChanged += this.VirtualizingRowCollection_PropertyChanged;
+                    ((INotifyPropertyChanged)this.realRecords).PropertyChanged += this.VirtualizingRecordCollection_PropertyChanged;
                 }
 
                 this.Reset();
@@ -65,7 +65,7 @@ namespace Telerik.Windows.Controls.Core.Data
             this.OnCollectionChanged(e);
         }
 
-        private void VirtualizingRowCollection_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void VirtualizingRecordCollection_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             this.OnPropertyChanged(e);
         }
