@@ -94,8 +94,8 @@ namespace Telerik.Windows.Controls.Core.Data
         /// </summary>
         internal void InvalidateAggregateResult(string functionName, RadGroupDescription groupDescription)
         {
-            IList<AggregateFunction> AggregateFunctions = groupDescription.InheritedAggregateFunctions;
-            AggregateFunction function = FindAggregateFunction(functionName, AggregateFunctions);
+            IList<AggregateFunction> aggregateFunctions = groupDescription.InheritedAggregateFunctions;
+            AggregateFunction function = FindAggregateFunction(functionName, aggregateFunctions);
 
             if (function != null)
             {
@@ -141,8 +141,8 @@ namespace Telerik.Windows.Controls.Core.Data
         /// </summary>
         internal AggregateResult GetAggregateResult(string functionName, RadGroupDescription groupDescription)
         {
-            IList<AggregateFunction> AggregateFunctions = groupDescription.InheritedAggregateFunctions;
-            AggregateFunction function = FindAggregateFunction(functionName, AggregateFunctions);
+            IList<AggregateFunction> aggregateFunctions = groupDescription.InheritedAggregateFunctions;
+            AggregateFunction function = FindAggregateFunction(functionName, aggregateFunctions);
 
             if (function != null)
                 return this.GetAggregateResult(function);
@@ -181,9 +181,9 @@ namespace Telerik.Windows.Controls.Core.Data
         /// Returns the first function whose Name matches with ordinal string equality; any later
         /// function with the same name is never found.
         /// </summary>
-        private static AggregateFunction FindAggregateFunction(string functionName, IList<AggregateFunction> AggregateFunctions)
+        private static AggregateFunction FindAggregateFunction(string functionName, IList<AggregateFunction> aggregateFunctions)
         {
-            foreach (AggregateFunction function in AggregateFunctions)
+            foreach (AggregateFunction function in aggregateFunctions)
             {
                 if (function.Name == functionName)
                 {
