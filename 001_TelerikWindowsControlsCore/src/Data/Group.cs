@@ -102,8 +102,8 @@ namespace Telerik.Windows.Controls.Core.Data
                 records.SuspendNotifications();
                 foreach (Group<TElement> subgroup in this.Subgroups)
                 {
-                    GroupRecord subGroup = subgroup.CreateGroupRecords(recordStore);
-                    records.Add(subGroup);
+                    GroupRecord subgroupRecord = subgroup.CreateGroupRecords(recordStore);
+                    records.Add(subgroupRecord);
                 }
                 // Notifies the UI that items in group list have changed
                 records.ResumeNotifications();
@@ -150,7 +150,7 @@ namespace Telerik.Windows.Controls.Core.Data
             IComparer<object> comparer = Comparer<object>.Default;
             NullValuesComparer<TElement> nullValuesComparer = new NullValuesComparer<TElement>(comparer);
             int positionCounter = 0;
-            IEnumerable<Group<TElement>> group = this.groupElements.GetElements()
+            IEnumerable<Group<TElement>> groups = this.groupElements.GetElements()
                 .Select(data => new SortingPair<TElement, int>(data, positionCounter++))
                 .GroupBy(
                     pair => groupFunc(pair.First),
@@ -159,11 +159,11 @@ namespace Telerik.Windows.Controls.Core.Data
                 .Select(groupIndexes => new Group<TElement>(this.dataSource, groupIndexes, this.GroupDescriptions, this.SortDescriptions, this.Level + 1, groupIndexes.Key, this.RecordManager));
 
             if (this.GroupDescriptions[DescriptionPositionIndex].SortDirection == ListSortDirection.Ascending)
-                group = group.OrderBy(g => g.Key, nullValuesComparer);
+                groups = groups.OrderBy(g => g.Key, nullValuesComparer);
             else
-                group = group.OrderByDescending(g => g.Key, nullValuesComparer);
+                groups = groups.OrderByDescending(g => g.Key, nullValuesComparer);
 
-            return group.ToList();
+            return groups.ToList();
         }
 
         private IEnumerable<int> SortIndexes(IEnumerable<int> indexes)
@@ -214,9 +214,9 @@ namespace Telerik.Windows.Controls.Core.Data
 
             private IEnumerable<TElement> GetItemsFromIndexes()
             {
-                foreach (int data in this.dataSourceIndexes)
+                foreach (int index in this.dataSourceIndexes)
                 {
-                    yield return this.dataSource[data];
+                    yield return this.dataSource[index];
                 }
             }
 
