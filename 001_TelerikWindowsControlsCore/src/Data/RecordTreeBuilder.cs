@@ -378,17 +378,17 @@ namespace Telerik.Windows.Controls.Core.Data
         {
 #pragma warning disable 168
             if (typeof(TElement) == typeof(DataRow))
-                return r1 => ((DataRow)(object)r1)[fieldName];
+                return element => ((DataRow)(object)element)[fieldName];
             else if (typeof(TElement) == typeof(DataRowView))
-                return r1 => ((DataRowView)(object)r1)[fieldName];
+                return element => ((DataRowView)(object)element)[fieldName];
             else if (typeof(TElement) == typeof(XmlNode))
-                return r1 => ((XmlNode)(object)r1)[fieldName].InnerText;
+                return element => ((XmlNode)(object)element)[fieldName].InnerText;
 			else if (IsPrimitive())
-				return r1 => (object)r1;
+				return element => element;
             else if (fieldName.Contains(".") || fieldName.Contains("["))
-                return r1 => ObjectDataBinder.GetValue(r1, fieldName);
+                return element => ObjectDataBinder.GetValue(element, fieldName);
 
-            return r1 => properties[fieldName].GetValue(r1);
+            return element => properties[fieldName].GetValue(element);
 #pragma warning restore 168
         }
 
