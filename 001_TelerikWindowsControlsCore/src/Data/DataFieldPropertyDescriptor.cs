@@ -178,9 +178,9 @@ namespace Telerik.Windows.Controls.Core.Data
         {
             if (other is DataFieldPropertyDescriptor)
             {
-                DataFieldPropertyDescriptor temp = (DataFieldPropertyDescriptor)other;
+                DataFieldPropertyDescriptor otherDescriptor = (DataFieldPropertyDescriptor)other;
 
-                return (object)temp.FieldDescriptor == this.FieldDescriptor;
+                return otherDescriptor.FieldDescriptor == this.FieldDescriptor;
             }
 
             return false;
