@@ -41,8 +41,7 @@ namespace Telerik.Windows.Controls.Core.Data
         /// <returns></returns>
         internal IEnumerable<TElement> FilteredData()
         {
-            IEnumerable<TElement> query = this.dataSource.Where(d => this.CompareValues(d));
-            return query;
+            return this.dataSource.Where(d => this.CompareValues(d));
         }
 
         private bool CompareValues(TElement record)
