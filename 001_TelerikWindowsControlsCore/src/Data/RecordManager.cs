@@ -331,10 +331,10 @@ namespace Telerik.Windows.Controls.Core.Data
                 CollectionView collectionView = (CollectionView)this.EnumerableData;
                 if (collectionView.GroupDescriptions != null)
                 {
-                    foreach (PropertyGroupDescription radGroupDescription in collectionView.GroupDescriptions.OfType<PropertyGroupDescription>())
+                    foreach (PropertyGroupDescription viewGroupDescription in collectionView.GroupDescriptions.OfType<PropertyGroupDescription>())
                     {
-                        if (!this.GroupDescriptions.Any(g => g.PropertyName == radGroupDescription.PropertyName))
-                            this.GroupDescriptions.Add(new RadGroupDescription(radGroupDescription.PropertyName));
+                        if (!this.GroupDescriptions.Any(g => g.PropertyName == viewGroupDescription.PropertyName))
+                            this.GroupDescriptions.Add(new RadGroupDescription(viewGroupDescription.PropertyName));
                     }
                 }
             }
