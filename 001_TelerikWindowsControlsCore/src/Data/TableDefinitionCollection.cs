@@ -35,17 +35,17 @@ namespace Telerik.Windows.Controls.Core.Data
 
             if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
-                foreach (TableDefinition column in e.NewItems)
+                foreach (TableDefinition childDefinition in e.NewItems)
                 {
-                    column.IsReadOnly = this.owner.IsReadOnly;
+                    childDefinition.IsReadOnly = this.owner.IsReadOnly;
                     Delegate[] eventHandlers = this.owner.GetInvocationList();
                     if (eventHandlers != null)
                     {
                         foreach (EventHandler<TableDefinitionCreatedEventArgs> handler in eventHandlers)
-                            column.ChildTableDefinitionAdded += handler;
+                            childDefinition.ChildTableDefinitionAdded += handler;
                     }
 
-                    this.owner.OnChildTableDefinitionAdded(new TableDefinitionCreatedEventArgs(column));
+                    this.owner.OnChildTableDefinitionAdded(new TableDefinitionCreatedEventArgs(childDefinition));
                 }
             }
         }
