@@ -94,10 +94,10 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         {
             for (int i = 0; i < this.DataSourceIndexes.Count; i++)
             {
-                int grid_dataSourceIndex = this.DataSourceIndexes[i];
+                int dataSourceIndex = this.DataSourceIndexes[i];
 
-                if (grid_dataSourceIndex >= index)
-                    this.DataSourceIndexes[i] = grid_dataSourceIndex + 1;
+                if (dataSourceIndex >= index)
+                    this.DataSourceIndexes[i] = dataSourceIndex + 1;
             }
         }
 
@@ -265,9 +265,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            IEnumerator<Record> enumerator = this.GetEnumerator();
-
-            return enumerator;
+            return this.GetEnumerator();
         }
 
         #endregion
