@@ -67,7 +67,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         /// <param name="recordStore">The record store.</param>
         public static List<GroupRecord> RemoveRecordAt<TElement>(this IList<Record> recordList, int dataSourceIndex, DataRecordStore<TElement> recordStore)
         {
-            List<GroupRecord> recordList2 = recordStore.RemoveRecordAt(dataSourceIndex);
+            List<GroupRecord> emptyGroups = recordStore.RemoveRecordAt(dataSourceIndex);
 
             Record recordToBeRemoved = null;
 
@@ -83,9 +83,9 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
             //Check for removal of recordeds in the listView
             if (recordToBeRemoved is GroupRecord)
-                recordList2.Add(recordToBeRemoved as GroupRecord);
+                emptyGroups.Add(recordToBeRemoved as GroupRecord);
 
-            return recordList2;
+            return emptyGroups;
         }
     }
 
