@@ -43,9 +43,9 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
             decimal result = Convert.ToDecimal(currentResult.Value, CultureInfo.CurrentCulture);
 
-            IEnumerable<AggregateResult> chldrenResults = targetGroup.GetChildAggregateResults(this);
+            IEnumerable<AggregateResult> childResults = targetGroup.GetChildAggregateResults(this);
 
-            foreach (AggregateResult groupResult in chldrenResults)
+            foreach (AggregateResult groupResult in childResults)
             {
                 result += Convert.ToDecimal(groupResult.ItemCount, CultureInfo.CurrentCulture);
                 currentResult.ItemCount += groupResult.ItemCount;
