@@ -48,7 +48,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
 
             for (int i = 0; i < records.Count; i++)
             {
-                GroupRecord currentRecord = (GroupRecord)(object)records[i];
+                GroupRecord currentRecord = (GroupRecord)records[i];
 
                 if (this.GroupGreaterThan(currentRecord, groupRecord, groupDescription))
                 {
