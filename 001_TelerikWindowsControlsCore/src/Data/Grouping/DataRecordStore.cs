@@ -49,8 +49,7 @@ namespace Telerik.Windows.Controls.Core.Data.Grouping
         {
             RecordChangeDelegate notifyDelegate = delegate(DataRecordList target)
             {
-                Record record = target.RecordRemoved(index, removedFromDataSource, this.dataRecords[index]);
-                return record;
+                return target.RecordRemoved(index, removedFromDataSource, this.dataRecords[index]);
             };
 
             return this.NotifyRecordChange(notifyDelegate);
