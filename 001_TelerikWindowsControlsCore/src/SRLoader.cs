@@ -97,8 +97,7 @@ namespace Telerik.Windows.Controls.Core
             {
                 if (SRLoader<T>.internalSyncObject == null)
                 {
-                    object previousValue = new object();
-                    System.Threading.Interlocked.CompareExchange(ref SRLoader<T>.internalSyncObject, previousValue, null);
+                    System.Threading.Interlocked.CompareExchange(ref SRLoader<T>.internalSyncObject, new object(), null);
                 }
                 return SRLoader<T>.internalSyncObject;
             }
