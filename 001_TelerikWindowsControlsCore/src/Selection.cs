@@ -174,7 +174,7 @@ namespace Telerik.Windows.Controls.Core
 			record.IsSelected = false;
 		}
 
-		internal ModifierKeys HandleKeybordModifiers(ModifierKeys currentModifier, Record record)
+		internal ModifierKeys HandleKeyboardModifiers(ModifierKeys currentModifier, Record record)
 		{
 			if (this.MultipleSelect)
 			{
@@ -220,7 +220,7 @@ namespace Telerik.Windows.Controls.Core
 			{
 				if (this.allowSingleRecordSelection)
 				{
-					this.HandleKeybordModifiers(currentModifier, current);
+					this.HandleKeyboardModifiers(currentModifier, current);
 
 					bool isSelected = current.IsSelected;
 					if (currentModifier == ModifierKeys.None && this.mouseWheelSelectedCount < 1)
@@ -380,7 +380,7 @@ namespace Telerik.Windows.Controls.Core
 			IList<Record> commonParentRecord;
 
 			SelectDirection leftSelectDirection = SelectDirection.Down;
-			SelectDirection rigthSelectDirection = SelectDirection.Up;
+			SelectDirection rightSelectDirection = SelectDirection.Up;
 
 			int startRecordIndex = startRecordGroup.Records.IndexOf(startRecord);
 			int endRecordIndex = endRecordGroup.Records.IndexOf(endRecord);
@@ -398,14 +398,14 @@ namespace Telerik.Windows.Controls.Core
 				maxIndex = startFindBranchIndex;
 
 				leftSelectDirection = SelectDirection.Up;
-				rigthSelectDirection = SelectDirection.Down;
+				rightSelectDirection = SelectDirection.Down;
 			}
 
 			for (int i = minIndex + 1; i < maxIndex; i++)
 				this.SelectAllRecordsInGroup(commonParentRecord[i] as GroupRecord);
 
 			this.PartialSelectRecordsInGroup(commonParentRecord[startFindBranchIndex] as GroupRecord, startRecord, startRecordIndex, leftSelectDirection, commonParent);
-			this.PartialSelectRecordsInGroup(commonParentRecord[endFindBranchIndex] as GroupRecord, endRecord, endRecordIndex, rigthSelectDirection, commonParent);
+			this.PartialSelectRecordsInGroup(commonParentRecord[endFindBranchIndex] as GroupRecord, endRecord, endRecordIndex, rightSelectDirection, commonParent);
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
