@@ -87,13 +87,13 @@ namespace Telerik.Windows.Controls.UI
 
         private static void AddGridSplitter(Grid grid, int index, GridViewDataColumn dataColumn)
         {
-            GridViewHeaderSplitter header = new GridViewHeaderSplitter();
-            header.VerticalAlignment = VerticalAlignment.Stretch;
-            header.SetValue(Grid.ColumnProperty, index);
-            header.IsTabStop = false;
-            header.DataColumn = dataColumn;
-            header.SetValue(Canvas.ZIndexProperty, 1000);
-            grid.Children.Add(header);
+            GridViewHeaderSplitter splitter = new GridViewHeaderSplitter();
+            splitter.VerticalAlignment = VerticalAlignment.Stretch;
+            splitter.SetValue(Grid.ColumnProperty, index);
+            splitter.IsTabStop = false;
+            splitter.DataColumn = dataColumn;
+            splitter.SetValue(Canvas.ZIndexProperty, 1000);
+            grid.Children.Add(splitter);
         }
 
         internal void AlignToExpanderRows(double indent)
