@@ -192,13 +192,13 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        internal void ToggleHeaderVisibility(Visibility visivility)
+        internal void ToggleHeaderVisibility(Visibility visibility)
         {
             // Hiding the header border keeps the nested rows visible; the expander part must
             // exist, or the call throws.
             Border border = (Border)GetGroupExpander().Template.FindName("PART_GroupExpanderBorder", GetGroupExpander());
             if (border != null)
-                border.Visibility = visivility;
+                border.Visibility = visibility;
         }
 
         internal GroupVirtualizingPanel GroupVirtualizingPanel
