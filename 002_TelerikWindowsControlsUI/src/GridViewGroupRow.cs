@@ -367,9 +367,9 @@ namespace Telerik.Windows.Controls.UI
                 if (child is GroupVirtualizingPanel)
                     return child as GroupVirtualizingPanel;
 
-                UIElement virtualizingPanel = GetVirtualizingPanel(child);
+                GroupVirtualizingPanel virtualizingPanel = GetVirtualizingPanel(child);
                 if (virtualizingPanel != null)
-                    return virtualizingPanel as GroupVirtualizingPanel;
+                    return virtualizingPanel;
             }
 
             return null;
