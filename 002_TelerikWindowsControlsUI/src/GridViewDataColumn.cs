@@ -145,12 +145,12 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        internal void ResizeColumnWidth(double HorizontalChange, bool resizedByUI)
+        internal void ResizeColumnWidth(double horizontalChange, bool resizedByUI)
         {
             // An absolute width adds the delta and is clamped at 0. For example, 100 px dragged by
             // -130 becomes 0.
             if (this.Width.IsAbsolute)
-                this.Width = new GridLength(Math.Max(0, this.Width.Value + HorizontalChange));
+                this.Width = new GridLength(Math.Max(0, this.Width.Value + horizontalChange));
             else
             {
                 // A star width is converted to pixels first, so the column ends up absolute: 2*
@@ -159,11 +159,11 @@ namespace Telerik.Windows.Controls.UI
                 if (this.Width.IsStar)
                 {
                     var valueInPixels = this.Width.Value * this.StarUnitSizeInPixels;
-                    this.Width = new GridLength(Math.Max(0, valueInPixels + HorizontalChange));
+                    this.Width = new GridLength(Math.Max(0, valueInPixels + horizontalChange));
                 }
             }
             if (resizedByUI)
-                this.OnColumnResizedByUser(HorizontalChange);
+                this.OnColumnResizedByUser(horizontalChange);
         }
 
         private void SyncColumns()
