@@ -270,8 +270,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 if (this.Owner.ItemsControl != null)
                 {
-                    GridViewItemsControl itemsControl = this.Owner.ItemsControl;
-                    itemsControl.FitColumnsToAvailableWidth(i);
+                    this.Owner.ItemsControl.FitColumnsToAvailableWidth(i);
                 }
             }
             this.Owner.ItemsControl.UpdateVisibleColumnWidth(horizontalChange, false);
