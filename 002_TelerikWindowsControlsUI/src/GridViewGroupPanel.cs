@@ -96,7 +96,7 @@ namespace Telerik.Windows.Controls.UI
 		{
 			ContentPresenter newItem = (ContentPresenter)element;
 			base.PrepareContainerForItemOverride(element, item);
-			SetColumnInfoToHeaderCell((ContentPresenter)element, (RadGroupDescription)item);
+			SetColumnInfoToHeaderCell(newItem, (RadGroupDescription)item);
 		}
 
 		/// <summary>
