@@ -103,8 +103,7 @@ namespace Telerik.Windows.Controls.UI
 
         private static UIElement GetDragScope(UIElement element)
         {
-            GridViewItemsControl header = ((UIElement)element).GetVisualParent<GridViewItemsControl>();
-            return header;
+            return element.GetVisualParent<GridViewItemsControl>();
         }
 
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
