@@ -506,10 +506,10 @@ namespace Telerik.Windows.Controls.UI
 
         private bool RaiseCancelableEvent(RoutedEvent routedEvent)
         {
-            RecordCancelRoutedEventArgs previewEditCancelEventArgs = new RecordCancelRoutedEventArgs(this.Record, routedEvent, this);
-            this.RaiseEvent(previewEditCancelEventArgs);
+            RecordCancelRoutedEventArgs cancelableEventArgs = new RecordCancelRoutedEventArgs(this.Record, routedEvent, this);
+            this.RaiseEvent(cancelableEventArgs);
 
-            if (previewEditCancelEventArgs.Cancel == false)
+            if (cancelableEventArgs.Cancel == false)
             {
                 return true;  //If the event is not canceled allow the change.
             }
