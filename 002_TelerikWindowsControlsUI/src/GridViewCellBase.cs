@@ -194,8 +194,8 @@ namespace Telerik.Windows.Controls.UI
             int numChildrenToIterateThrough = VisualTreeHelper.GetChildrenCount(visual);
             for (int i = 0; i < numChildrenToIterateThrough; ++i)
             {
-                FrameworkElement ce = VisualTreeHelper.GetChild(visual, i) as FrameworkElement;
-                if (ce == null)
+                FrameworkElement child = VisualTreeHelper.GetChild(visual, i) as FrameworkElement;
+                if (child == null)
                 {
                     // The loop stops at the first child that is not a FrameworkElement, so that
                     // child's later siblings are not measured.
@@ -205,14 +205,14 @@ namespace Telerik.Windows.Controls.UI
                 // Measuring against float.MaxValue gives each child its natural width; that
                 // DesiredSize stands until the next layout pass measures it again with the real
                 // constraint.
-                ce.Measure(new System.Windows.Size(float.MaxValue, float.MaxValue));
+                child.Measure(new System.Windows.Size(float.MaxValue, float.MaxValue));
 
-                if (ce != null && (ce.DesiredSize.Width > localMax))
+                if (child != null && (child.DesiredSize.Width > localMax))
                 {
-                    localMax = ce.DesiredSize.Width;
+                    localMax = child.DesiredSize.Width;
                 }
 
-                double currentValue = GridViewCellBase.GetAutofitWidth(ce, localMax);
+                double currentValue = GridViewCellBase.GetAutofitWidth(child, localMax);
                 if (currentValue > localMax)
                 {
                     localMax = currentValue;
