@@ -192,13 +192,13 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        internal void ToggleHeaderVisibility(Visibility visivility)
+        internal void ToggleHeaderVisibility(Visibility visibility)
         {
             // Hiding the header border keeps the nested rows visible; the expander part must
             // exist, or the call throws.
             Border border = (Border)GetGroupExpander().Template.FindName("PART_GroupExpanderBorder", GetGroupExpander());
             if (border != null)
-                border.Visibility = visivility;
+                border.Visibility = visibility;
         }
 
         internal GroupVirtualizingPanel GroupVirtualizingPanel
@@ -367,9 +367,9 @@ namespace Telerik.Windows.Controls.UI
                 if (child is GroupVirtualizingPanel)
                     return child as GroupVirtualizingPanel;
 
-                UIElement virtualizingPanel = GetVirtualizingPanel(child);
+                GroupVirtualizingPanel virtualizingPanel = GetVirtualizingPanel(child);
                 if (virtualizingPanel != null)
-                    return virtualizingPanel as GroupVirtualizingPanel;
+                    return virtualizingPanel;
             }
 
             return null;
