@@ -20,7 +20,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
         /// Defaults to 0.4 and is coerced into 0 to 1; for example, setting 1.3 stores 1.
         /// </summary>
         public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(ReflectionSettings),
-            new FrameworkPropertyMetadata(0.4, PropretyChanged, PropretyChanging));
+            new FrameworkPropertyMetadata(0.4, PropertyChanged, PropertyChanging));
 
         public static readonly DependencyProperty OffsetXProperty = DependencyProperty.Register("OffsetX", typeof(double), typeof(ReflectionSettings),
             new UIPropertyMetadata(0d));
@@ -35,7 +35,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
         /// Shares the opacity clamp: the default is 0.5, and for example setting -0.2 stores 0.
         /// </summary>
         public static readonly DependencyProperty HiddenPercentageProperty = DependencyProperty.Register("HiddenPercentage", typeof(double), typeof(ReflectionSettings),
-            new FrameworkPropertyMetadata(0.5, PropretyChanged, PropretyChanging));
+            new FrameworkPropertyMetadata(0.5, PropertyChanged, PropertyChanging));
         public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(ReflectionSettings),
         new UIPropertyMetadata(0d));
 
@@ -93,7 +93,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
             set { this.SetValue(WidthOffsetProperty, value); }
         }
 
-        private static void PropretyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void PropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
         }
 
@@ -101,7 +101,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
         /// Clamps a double to 0 to 1, so for example 0.75 stays 0.75 and 5 becomes 1. NaN fails
         /// both comparisons and is returned unchanged.
         /// </summary>
-        private static object PropretyChanging(DependencyObject sender, object value)
+        private static object PropertyChanging(DependencyObject sender, object value)
         {
             double newValue = (double)value;
 
