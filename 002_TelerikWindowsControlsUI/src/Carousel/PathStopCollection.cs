@@ -182,7 +182,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
 
         #endregion
 
-        internal void FindNearestPoints(double currentStopPointPathFraction, out PathStop LeftNearestStopPint, out PathStop RightNearestStopPint)
+        internal void FindNearestPoints(double currentStopPointPathFraction, out PathStop leftNearestStop, out PathStop rightNearestStop)
         {
             double left = -1;
             double right = -1;
@@ -202,14 +202,14 @@ namespace Telerik.Windows.Controls.UI.Carousel
             }
 
             if (left == -1)
-                LeftNearestStopPint = null;
+                leftNearestStop = null;
             else
-                LeftNearestStopPint = internalStopsCollection[left];
+                leftNearestStop = internalStopsCollection[left];
 
             if (right == -1)
-                RightNearestStopPint = null;
+                rightNearestStop = null;
             else
-                RightNearestStopPint = internalStopsCollection[right];
+                rightNearestStop = internalStopsCollection[right];
         }
 
         #region IList<PathStop> Members
