@@ -102,9 +102,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             int count = sourceCollection.Count;
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].CloneCurrentValue();
+                PathStop cp = (PathStop)sourceCollection[i].CloneCurrentValue();
                 base.OnFreezablePropertyChanged(null, cp);
-                this.stopsCollection.Add((PathStop)cp);
+                this.stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
@@ -124,9 +124,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.stopsCollection = new List<PathStop>();
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].GetAsFrozen();
+                PathStop cp = (PathStop)sourceCollection[i].GetAsFrozen();
                 base.OnFreezablePropertyChanged(null, cp);
-                stopsCollection.Add((PathStop)cp);
+                stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
@@ -146,9 +146,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.stopsCollection = new List<PathStop>();
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].GetCurrentValueAsFrozen();
+                PathStop cp = (PathStop)sourceCollection[i].GetCurrentValueAsFrozen();
                 base.OnFreezablePropertyChanged(null, cp);
-                this.stopsCollection.Add((PathStop)cp);
+                this.stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
