@@ -176,10 +176,10 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.pathDisplacement = -this.pathDisplacement;
             this.TotalRunningTime = this.Duration.Subtract(this.TotalRunningTime);
 
-            ReverseAnimationdata(this.oldItemsToExit);
-            ReverseAnimationdata(this.oldItemsToStay);
-            ReverseAnimationdata(this.newItemsToExit);
-            ReverseAnimationdata(this.newItemsToStay);
+            ReverseAnimationData(this.oldItemsToExit);
+            ReverseAnimationData(this.oldItemsToStay);
+            ReverseAnimationData(this.newItemsToExit);
+            ReverseAnimationData(this.newItemsToStay);
 
             this.ReverseOldAndNewItems();
         }
@@ -193,13 +193,13 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.newItemsToStay = new List<ChildIndexPair>(initOldItems);
         }
 
-        private static void ReverseAnimationdata(List<ChildIndexPair> collection)
+        private static void ReverseAnimationData(List<ChildIndexPair> collection)
         {
             foreach (ChildIndexPair item in collection)
             {
                 PathAnimationData data = RadCarouselPanel.GetPathAnimationData(item.Child);
-                PathAnimationData data2 = new PathAnimationData(data.AnimationStartFraction, data.AnimationEndFraction);
-                RadCarouselPanel.SetPathAnimationData(item.Child, data2);
+                PathAnimationData reversedData = new PathAnimationData(data.AnimationStartFraction, data.AnimationEndFraction);
+                RadCarouselPanel.SetPathAnimationData(item.Child, reversedData);
             }
         }
 
