@@ -117,10 +117,10 @@ namespace Telerik.Windows.Controls.UI.Carousel
             double length = 0;
             foreach (Point current in segment.Points)
             {
-                Vector the = new Vector(previous.X, previous.Y);
-                Vector me = new Vector(current.X, current.Y);
+                Vector previousVector = new Vector(previous.X, previous.Y);
+                Vector currentVector = new Vector(current.X, current.Y);
 
-                Vector difference = Vector.Subtract(me, the);
+                Vector difference = Vector.Subtract(currentVector, previousVector);
 
                 length += difference.Length;
                 previous = current;
