@@ -1109,10 +1109,10 @@ namespace Telerik.Windows.Controls.UI
         {
             RadCarouselPanel panel = sender as RadCarouselPanel;
             int oldValue = panel.internalItemsPerPage;
-            int currentlyVisibleItemsCount = 0;
+            int visibleItemsShortfall = 0;
             List<ChildIndexPair> currentlyVisibleItems = panel.GetAllVisibleItems();
             if (currentlyVisibleItems.Count < panel.internalItemsPerPage)
-                currentlyVisibleItemsCount = panel.internalItemsPerPage - currentlyVisibleItems.Count;
+                visibleItemsShortfall = panel.internalItemsPerPage - currentlyVisibleItems.Count;
 
             panel.PenalizeInternalItemsPerPageIfNotInRange(panel.GetChildrenCount());
             int newValue = panel.internalItemsPerPage;
@@ -1126,9 +1126,9 @@ namespace Telerik.Windows.Controls.UI
                 panel.FinishRunningAndStopPendingAnimations();
 
             if (newValue > oldValue)
-                panel.IncreaseItemsOnPath(newValue - oldValue + currentlyVisibleItemsCount);
+                panel.IncreaseItemsOnPath(newValue - oldValue + visibleItemsShortfall);
             else
-                panel.DecreaseItemsOnPath(oldValue - newValue +  currentlyVisibleItemsCount);
+                panel.DecreaseItemsOnPath(oldValue - newValue +  visibleItemsShortfall);
         }
 
         /// <summary>
