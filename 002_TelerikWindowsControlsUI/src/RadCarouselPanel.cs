@@ -1520,11 +1520,11 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         private void UpdateZIndexOnChildren()
         {
-            UIElement elemenetForSwitch = FindClosestElementToPoint(TopItemPathFraction);
+            UIElement topElement = FindClosestElementToPoint(TopItemPathFraction);
 
-            if (elemenetForSwitch != null)
+            if (topElement != null)
             {
-                int indexOfElement = Children.IndexOf(elemenetForSwitch);
+                int indexOfElement = Children.IndexOf(topElement);
 
                 int zIndex = Children.Count - 1;
                 for (int i = indexOfElement; i >= 0; i--)
