@@ -446,16 +446,16 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         private void SetScrollExtentAndViewport()
         {
-            var primalExtent = new Size(GetChildrenCount(), GetChildrenCount());
+            var newExtent = new Size(GetChildrenCount(), GetChildrenCount());
 
-            if (extent != primalExtent)
-                extent = primalExtent;
+            if (extent != newExtent)
+                extent = newExtent;
 
-            var primalViewport = new Size((double)ItemsPerPage, (double)ItemsPerPage);
+            var newViewport = new Size(ItemsPerPage, ItemsPerPage);
 
-            if (primalViewport != viewport)
+            if (newViewport != viewport)
             {
-                viewport = primalViewport;
+                viewport = newViewport;
 
                 if (scrollOwner != null)
                     scrollOwner.InvalidateScrollInfo();
