@@ -50,7 +50,7 @@ namespace Telerik.Windows.Controls.UI
 
         private static bool IsUIElement(object data)
         {
-            return ((data is UIElement) ? true : false);
+            return data is UIElement;
         }
     }
 }

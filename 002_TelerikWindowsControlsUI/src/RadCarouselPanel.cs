@@ -1560,7 +1560,7 @@ namespace Telerik.Windows.Controls.UI
                     closestElement = child;
                 }
             }
-            return closestElement != null ? closestElement : null;
+            return closestElement;
         }
 
         #region ISCrollInfo
