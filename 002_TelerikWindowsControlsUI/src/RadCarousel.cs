@@ -211,8 +211,7 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         public RadCarouselPanel FindCarouselPanel()
         {
-            RadCarouselPanel item = this.Panel as RadCarouselPanel;
-            return item;
+            return this.Panel as RadCarouselPanel;
         }
 
         /// <summary>

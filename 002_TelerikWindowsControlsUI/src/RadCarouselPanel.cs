@@ -1491,7 +1491,6 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         internal static double CalculateChange(double currentPathFraction, PathStop stop1, PathStop stop2)
         {
-            double newValue;
             PathStop greaterStop, smallerStop;
 
             if (stop1.Value > stop2.Value)
@@ -1509,8 +1508,7 @@ namespace Telerik.Windows.Controls.UI
             double newValueChange = ((currentPathFraction - smallerStop.PathFraction) * valuesDelta) /
                                     (greaterStop.PathFraction - smallerStop.PathFraction);
 
-            newValue = smallerStop.Value + newValueChange;
-            return newValue;
+            return smallerStop.Value + newValueChange;
         }
 
         /// <summary>

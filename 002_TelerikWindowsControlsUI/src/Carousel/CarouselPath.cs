@@ -193,9 +193,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
         {
             ControlPoint key = new ControlPoint(pathFraction);
             ControlPointComparer comparer = new ControlPointComparer();
-            int result = Array.BinarySearch(controlPoints, key, comparer);
-
-            return result;
+            return Array.BinarySearch(controlPoints, key, comparer);
         }
         public int GetControlPointIndex(double pathFraction)
         {

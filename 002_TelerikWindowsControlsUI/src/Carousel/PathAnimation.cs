@@ -219,9 +219,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
             // corner, on the path point.
             CenterItemOnPath(item, ref itemMatrix);
 
-            MatrixTransform result = new MatrixTransform(itemMatrix);
-
-            return result;
+            return new MatrixTransform(itemMatrix);
         }
         private static Point CalculateNewPosition(UIElement item, CarouselPath path)
         {
@@ -234,9 +232,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
 
             // The Path's geometry transform maps the raw geometry point into the coordinates in
             // which the Path is drawn.
-            Point location = path.Path.GeometryTransform.Value.Transform(startPoint);
-
-            return location;
+            return path.Path.GeometryTransform.Value.Transform(startPoint);
         }
         private static void CenterItemOnPath(UIElement item, ref Matrix itemTransform)
         {
