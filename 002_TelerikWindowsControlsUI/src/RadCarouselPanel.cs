@@ -446,16 +446,16 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         private void SetScrollExtentAndViewport()
         {
-            var primalExtent = new Size(GetChildrenCount(), GetChildrenCount());
+            var newExtent = new Size(GetChildrenCount(), GetChildrenCount());
 
-            if (extent != primalExtent)
-                extent = primalExtent;
+            if (extent != newExtent)
+                extent = newExtent;
 
-            var primalViewport = new Size((double)ItemsPerPage, (double)ItemsPerPage);
+            var newViewport = new Size(ItemsPerPage, ItemsPerPage);
 
-            if (primalViewport != viewport)
+            if (newViewport != viewport)
             {
-                viewport = primalViewport;
+                viewport = newViewport;
 
                 if (scrollOwner != null)
                     scrollOwner.InvalidateScrollInfo();
@@ -1109,10 +1109,10 @@ namespace Telerik.Windows.Controls.UI
         {
             RadCarouselPanel panel = sender as RadCarouselPanel;
             int oldValue = panel.internalItemsPerPage;
-            int currentlyVisibleItemsCount = 0;
+            int visibleItemsShortfall = 0;
             List<ChildIndexPair> currentlyVisibleItems = panel.GetAllVisibleItems();
             if (currentlyVisibleItems.Count < panel.internalItemsPerPage)
-                currentlyVisibleItemsCount = panel.internalItemsPerPage - currentlyVisibleItems.Count;
+                visibleItemsShortfall = panel.internalItemsPerPage - currentlyVisibleItems.Count;
 
             panel.PenalizeInternalItemsPerPageIfNotInRange(panel.GetChildrenCount());
             int newValue = panel.internalItemsPerPage;
@@ -1126,9 +1126,9 @@ namespace Telerik.Windows.Controls.UI
                 panel.FinishRunningAndStopPendingAnimations();
 
             if (newValue > oldValue)
-                panel.IncreaseItemsOnPath(newValue - oldValue + currentlyVisibleItemsCount);
+                panel.IncreaseItemsOnPath(newValue - oldValue + visibleItemsShortfall);
             else
-                panel.DecreaseItemsOnPath(oldValue - newValue +  currentlyVisibleItemsCount);
+                panel.DecreaseItemsOnPath(oldValue - newValue +  visibleItemsShortfall);
         }
 
         /// <summary>
@@ -1491,7 +1491,6 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         internal static double CalculateChange(double currentPathFraction, PathStop stop1, PathStop stop2)
         {
-            double newValue;
             PathStop greaterStop, smallerStop;
 
             if (stop1.Value > stop2.Value)
@@ -1509,8 +1508,7 @@ namespace Telerik.Windows.Controls.UI
             double newValueChange = ((currentPathFraction - smallerStop.PathFraction) * valuesDelta) /
                                     (greaterStop.PathFraction - smallerStop.PathFraction);
 
-            newValue = smallerStop.Value + newValueChange;
-            return newValue;
+            return smallerStop.Value + newValueChange;
         }
 
         /// <summary>
@@ -1520,11 +1518,11 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         private void UpdateZIndexOnChildren()
         {
-            UIElement elemenetForSwitch = FindClosestElementToPoint(TopItemPathFraction);
+            UIElement topElement = FindClosestElementToPoint(TopItemPathFraction);
 
-            if (elemenetForSwitch != null)
+            if (topElement != null)
             {
-                int indexOfElement = Children.IndexOf(elemenetForSwitch);
+                int indexOfElement = Children.IndexOf(topElement);
 
                 int zIndex = Children.Count - 1;
                 for (int i = indexOfElement; i >= 0; i--)
@@ -1560,7 +1558,7 @@ namespace Telerik.Windows.Controls.UI
                     closestElement = child;
                 }
             }
-            return closestElement != null ? closestElement : null;
+            return closestElement;
         }
 
         #region ISCrollInfo

@@ -117,10 +117,10 @@ namespace Telerik.Windows.Controls.UI.Carousel
             double length = 0;
             foreach (Point current in segment.Points)
             {
-                Vector the = new Vector(previous.X, previous.Y);
-                Vector me = new Vector(current.X, current.Y);
+                Vector previousVector = new Vector(previous.X, previous.Y);
+                Vector currentVector = new Vector(current.X, current.Y);
 
-                Vector difference = Vector.Subtract(me, the);
+                Vector difference = Vector.Subtract(currentVector, previousVector);
 
                 length += difference.Length;
                 previous = current;
@@ -193,9 +193,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
         {
             ControlPoint key = new ControlPoint(pathFraction);
             ControlPointComparer comparer = new ControlPointComparer();
-            int result = Array.BinarySearch(controlPoints, key, comparer);
-
-            return result;
+            return Array.BinarySearch(controlPoints, key, comparer);
         }
         public int GetControlPointIndex(double pathFraction)
         {

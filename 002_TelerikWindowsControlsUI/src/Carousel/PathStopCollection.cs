@@ -102,9 +102,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             int count = sourceCollection.Count;
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].CloneCurrentValue();
+                PathStop cp = (PathStop)sourceCollection[i].CloneCurrentValue();
                 base.OnFreezablePropertyChanged(null, cp);
-                this.stopsCollection.Add((PathStop)cp);
+                this.stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
@@ -124,9 +124,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.stopsCollection = new List<PathStop>();
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].GetAsFrozen();
+                PathStop cp = (PathStop)sourceCollection[i].GetAsFrozen();
                 base.OnFreezablePropertyChanged(null, cp);
-                stopsCollection.Add((PathStop)cp);
+                stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
@@ -146,9 +146,9 @@ namespace Telerik.Windows.Controls.UI.Carousel
             this.stopsCollection = new List<PathStop>();
             for (int i = 0; i < count; i++)
             {
-                ControlPoint cp = (ControlPoint)sourceCollection[i].GetCurrentValueAsFrozen();
+                PathStop cp = (PathStop)sourceCollection[i].GetCurrentValueAsFrozen();
                 base.OnFreezablePropertyChanged(null, cp);
-                this.stopsCollection.Add((PathStop)cp);
+                this.stopsCollection.Add(cp);
             }
             this.internalStopsCollection = new SortedDictionary<double, PathStop>();
             foreach (PathStop item in sourceCollection.internalStopsCollection.Values)
@@ -182,7 +182,7 @@ namespace Telerik.Windows.Controls.UI.Carousel
 
         #endregion
 
-        internal void FindNearestPoints(double currentStopPointPathFraction, out PathStop LeftNearestStopPint, out PathStop RightNearestStopPint)
+        internal void FindNearestPoints(double currentStopPointPathFraction, out PathStop leftNearestStop, out PathStop rightNearestStop)
         {
             double left = -1;
             double right = -1;
@@ -202,14 +202,14 @@ namespace Telerik.Windows.Controls.UI.Carousel
             }
 
             if (left == -1)
-                LeftNearestStopPint = null;
+                leftNearestStop = null;
             else
-                LeftNearestStopPint = internalStopsCollection[left];
+                leftNearestStop = internalStopsCollection[left];
 
             if (right == -1)
-                RightNearestStopPint = null;
+                rightNearestStop = null;
             else
-                RightNearestStopPint = internalStopsCollection[right];
+                rightNearestStop = internalStopsCollection[right];
         }
 
         #region IList<PathStop> Members
