@@ -148,7 +148,7 @@ namespace Telerik.Windows.Controls.UI
                 this.calendar.SelectionChanged += new EventHandler<SelectionChangedEventArgs>(calendar_SelectionChanged);
                 this.calendar.DisplayDateChanged += new EventHandler<CalendarDateChangedEventArgs>(calendar_DisplayDateChanged);
                 this.calendar.DisplayModeChanged += new EventHandler<CalendarModeChangedEventArgs>(calendar_DisplayModeChanged);
-                SetProeprtiesExcplicitly();
+                SetPropertiesExplicitly();
             }
 
             if (this.Flags.HasPopup)
@@ -205,7 +205,7 @@ namespace Telerik.Windows.Controls.UI
             }
         }        
 
-        private void SetProeprtiesExcplicitly()
+        private void SetPropertiesExplicitly()
         {
             this.calendar.DisplayDate = this.DisplayDate;
             this.calendar.SelectedDate = this.SelectedDate;
@@ -519,7 +519,7 @@ namespace Telerik.Windows.Controls.UI
             "DisplayDate",
             typeof(DateTime),
             typeof(RadDatePicker),
-            new PropertyMetadata(OnDisplayDateDisplayDateChanged));
+            new PropertyMetadata(OnDisplayDateChanged));
 
         /// <summary>
         /// Gets or sets the date to display in RadDatePicker's RadCalendar.
@@ -538,7 +538,7 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        private static void OnDisplayDateDisplayDateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnDisplayDateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             RadDatePicker datePicker = sender as RadDatePicker;
             Debug.Assert(datePicker != null);
@@ -855,7 +855,7 @@ namespace Telerik.Windows.Controls.UI
             "SelectedDate",
             typeof(DateTime?),
             typeof(RadDatePicker),
-            new PropertyMetadata(null, OnSelectedDateChenaged, CoerceDate));
+            new PropertyMetadata(null, OnSelectedDateChanged, CoerceDate));
         
         /// <summary>
         /// Gets or sets the SelectedDate of RadDatePicker's RadCalendar.
@@ -875,7 +875,7 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        private static void OnSelectedDateChenaged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnSelectedDateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             RadDatePicker datePicker = sender as RadDatePicker;
             Debug.Assert(datePicker != null);
