@@ -375,7 +375,7 @@ namespace Telerik.Windows.Controls.UI
                     AutoCompleteMatchType matchType = this.FilterMode == FilterMode.StartsWith ? AutoCompleteMatchType.StartsWith : AutoCompleteMatchType.Contains;
                     List<string> matchedStrings = new List<string>(10);
                     List<int> matchedIndices = new List<int>(10);
-                    if (this.GetMathesForText(text, ref matchedIndices, ref matchedStrings, 100, matchType, AutoCompleteSources.Items))
+                    if (this.GetMatchesForText(text, ref matchedIndices, ref matchedStrings, 100, matchType, AutoCompleteSources.Items))
                     {
                         this.dropDownWasOpen = this.IsDropDownOpen;
                         this.IsDropDownOpen = true;
@@ -574,7 +574,7 @@ namespace Telerik.Windows.Controls.UI
             List<int> matchedIndices = new List<int>(1);
             List<string> matchedStrings = new List<string>(1);
 
-            if (this.GetMathesForText(text, ref matchedIndices, ref matchedStrings, 1, matchType, source))
+            if (this.GetMatchesForText(text, ref matchedIndices, ref matchedStrings, 1, matchType, source))
             {
                 matchedIndex = matchedIndices[0];
                 matchedString = matchedStrings[0];
@@ -588,7 +588,7 @@ namespace Telerik.Windows.Controls.UI
             }
         }
 
-        internal bool GetMathesForText(string text, ref List<int> matchedIndices, ref List<string> matchedStrings, int itemsToReturn,
+        internal bool GetMatchesForText(string text, ref List<int> matchedIndices, ref List<string> matchedStrings, int itemsToReturn,
            AutoCompleteMatchType matchType, AutoCompleteSources source)
         {
             int totalMatches = 0;
