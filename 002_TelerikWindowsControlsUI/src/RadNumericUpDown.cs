@@ -339,7 +339,7 @@ namespace Telerik.Windows.Controls.UI
             this.ContentText = result;
         }
 
-        private void SetContentWithoutFormating(string value)
+        private void SetContentWithoutFormatting(string value)
         {
             this.ContentText = value;
             this.textBox.Select(0, this.textBox.Text.Length);
@@ -384,7 +384,7 @@ namespace Telerik.Windows.Controls.UI
             if (this.textBox.Text != "-")
             if (!double.TryParse(this.textBox.Text, NumberStyles.Any, this.NumberFormatInfo, out result))
             {
-                this.SetContentWithoutFormating(this.Value.ToString(this.NumberFormatInfo));
+                this.SetContentWithoutFormatting(this.Value.ToString(this.NumberFormatInfo));
             }     
 
             switch (key)
@@ -495,7 +495,7 @@ namespace Telerik.Windows.Controls.UI
 
             if (this.IsEditable)
             {
-                this.SetContentWithoutFormating(this.Value.ToString(this.NumberFormatInfo));
+                this.SetContentWithoutFormatting(this.Value.ToString(this.NumberFormatInfo));
             }
         }
 
