@@ -165,7 +165,7 @@ namespace Telerik.Windows.Controls.UI
             if (CanEditTextBox)
             {
                 this.lastKeyPressed = e.Key;
-                if (e.Key == Key.Return || e.Key == Key.Return)
+                if (e.Key == Key.Return)
                 {
                     this.textBox.Select(this.textBox.SelectionStart + this.textBox.SelectionLength, 0);
                     IsDropDownOpen = false;
