@@ -22,15 +22,15 @@ namespace Telerik.Windows.Controls.UI
             /// </summary>
             public static System.Data.DataView DesignData()
             {
-                var strema = System.Reflection.Assembly.GetAssembly(typeof(RadGridView)).GetManifestResourceStream("Telerik.Windows.Controls.UI.SampleData.Customers.xml");
+                var stream = System.Reflection.Assembly.GetAssembly(typeof(RadGridView)).GetManifestResourceStream("Telerik.Windows.Controls.UI.SampleData.Customers.xml");
                 var dt = new DataTable("Customers");
                 // The current culture governs how the table sorts and compares the values read
                 // from the XML.
                 dt.Locale = CultureInfo.CurrentCulture;
-                dt.ReadXml(strema);
+                dt.ReadXml(stream);
 
                 // Closed once ReadXml has consumed it; the returned view does not use the stream.
-                strema.Close();
+                stream.Close();
 
                 return dt.DefaultView;
             }
@@ -40,9 +40,7 @@ namespace Telerik.Windows.Controls.UI
             /// </summary>
             public static RecordManager CreateRecordManager()
             {
-                RecordManager recordManager = new RecordManager(new GridViewTableDefinition() { DataSource = new DataView() }, null);
-
-                return recordManager;
+                return new RecordManager(new GridViewTableDefinition() { DataSource = new DataView() }, null);
             }
         }
     }
