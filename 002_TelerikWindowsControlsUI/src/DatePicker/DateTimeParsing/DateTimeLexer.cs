@@ -76,8 +76,7 @@ namespace Telerik.Windows.Controls.UI.DatePicker.DateTimeParsing
 
             Current = 0;
 
-            Token[] returnValue = this.CreateTokens(fixedInput).ToArray();
-            return returnValue;
+            return this.CreateTokens(fixedInput).ToArray();
         }
 
         private List<Token> CreateTokens(List<string> inputs)

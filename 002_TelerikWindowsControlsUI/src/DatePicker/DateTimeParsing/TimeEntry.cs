@@ -94,8 +94,7 @@ namespace Telerik.Windows.Controls.UI.DatePicker.DateTimeParsing
                 throw new DateParseException();
             }
 
-            DateTime time = new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, hour, minute, second, 0);
-            return time;
+            return new DateTime(currentDate.Year, currentDate.Month, currentDate.Day, hour, minute, second, 0);
         }
 
         public Token[] GetTokens()
