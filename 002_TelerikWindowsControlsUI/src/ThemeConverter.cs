@@ -58,8 +58,7 @@ namespace Telerik.Windows.Controls.UI
                 if( uriString.ToLower( System.Globalization.CultureInfo.CurrentCulture ).StartsWith( "pack://", StringComparison.CurrentCultureIgnoreCase )
                     || Path.IsPathRooted( uriString ) )
                 {
-                    ExternalTheme externalTheme = new ExternalTheme( Path.GetFileName( value as string ), uriString );
-                    return externalTheme;
+                    return new ExternalTheme( Path.GetFileName( value as string ), uriString );
                 }
                 else
                     return ThemeManager.GetTheme( value.ToString() );
