@@ -58,7 +58,7 @@ namespace Telerik.Windows.Controls.UI.DatePicker.DateTimeParsing
         {
             string tempInput = input.ToLower(CultureInfo.CurrentCulture);
 
-            if (tempInput == dateTimeFormatInfo.TimeSeparator.ToLower(CultureInfo.CurrentCulture).ToString())
+            if (tempInput == dateTimeFormatInfo.TimeSeparator.ToLower(CultureInfo.CurrentCulture))
             {
                 return new TimeSeparatorToken(tempInput, dateTimeFormatInfo);
             }
