@@ -28,7 +28,7 @@ namespace Telerik.Windows.Controls.UI
 
         internal double standardGridViewRowHeight;
         internal double standardGridViewExpanderRowHeight;
-        internal double standartGridViewGroupRowHeight;
+        internal double standardGridViewGroupRowHeight;
 
         //Holds pairs with physical to logical heights
         internal List<PhysicalToLogicalHeight> itemsPhysicalHeightsCache;
@@ -619,7 +619,7 @@ namespace Telerik.Windows.Controls.UI
                 if (this.itemsPhysicalHeightsCache != null && this.itemsPhysicalHeightsCache.Count > 0)
                 {
                     double lastRowHeight = Math.Max(this.standardGridViewExpanderRowHeight, this.standardGridViewRowHeight);
-                    lastRowHeight = Math.Max(lastRowHeight, this.standartGridViewGroupRowHeight);
+                    lastRowHeight = Math.Max(lastRowHeight, this.standardGridViewGroupRowHeight);
 
                     this.ExtentHeight = this.itemsPhysicalHeightsCache[this.itemsPhysicalHeightsCache.Count - 1].Offset + lastRowHeight;
                 }
@@ -646,7 +646,7 @@ namespace Telerik.Windows.Controls.UI
 
         private List<PhysicalToLogicalHeight> CreateItemsPhysicalHeightsCache(IList rows, double beginOffset, int groupIndex, int firstIndexInGroup)
         {
-            double groupRowHeight = this.standartGridViewGroupRowHeight == 0 ? DummyHeight : this.standartGridViewGroupRowHeight;
+            double groupRowHeight = this.standardGridViewGroupRowHeight == 0 ? DummyHeight : this.standardGridViewGroupRowHeight;
             double expanderRowHeight = this.standardGridViewExpanderRowHeight == 0 ? DummyHeight : this.standardGridViewExpanderRowHeight;
             double rowHeight = this.standardGridViewRowHeight == 0 ? DummyHeight : this.standardGridViewRowHeight;
 

@@ -22,7 +22,7 @@ namespace Telerik.Windows.Controls.UI
         private int startIndex;
         private ScrollViewer scrollOwner;
         private int indexInGroup;
-        private double horizonalOffset;
+        private double horizontalOffset;
 
         internal static readonly RoutedEvent LastChildGeneratedEvent =
             EventManager.RegisterRoutedEvent("LastChildGenerated", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(VirtualizingPanelBase));
@@ -119,11 +119,11 @@ namespace Telerik.Windows.Controls.UI
         {
             get
             {
-                return this.horizonalOffset;
+                return this.horizontalOffset;
             }
             set
             {
-                this.horizonalOffset = value;
+                this.horizontalOffset = value;
             }
         }
 
@@ -341,17 +341,17 @@ namespace Telerik.Windows.Controls.UI
                     gridViewPanel.RefreshItemsPhysicalHeightsCache();
                 }
             }
-            else if (gridViewPanel.standartGridViewGroupRowHeight == 0 && child is GridViewGroupRow)
+            else if (gridViewPanel.standardGridViewGroupRowHeight == 0 && child is GridViewGroupRow)
             {
                 GridViewGroupRow groupRow = (GridViewGroupRow)child;
                 if (!groupRow.IsExpanded)
                 {
                     // Collapsed GridViewGroupRowHeight will always be GridViewGroupRowHeight
-                    gridViewPanel.standartGridViewGroupRowHeight = child.DesiredSize.Height;
+                    gridViewPanel.standardGridViewGroupRowHeight = child.DesiredSize.Height;
                 }
                 else
                 {
-                    gridViewPanel.standartGridViewGroupRowHeight = groupRow.HeaderHeight;
+                    gridViewPanel.standardGridViewGroupRowHeight = groupRow.HeaderHeight;
                 }
                 gridViewPanel.RefreshItemsPhysicalHeightsCache();
             }
