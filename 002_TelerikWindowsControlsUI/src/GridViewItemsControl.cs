@@ -1028,19 +1028,19 @@ namespace Telerik.Windows.Controls.UI
                 UpdateHorizontalOffset(((ScrollViewer)sender).HorizontalOffset);
 
             if(e.ViewportHeightChange != 0 || e.ExtentHeightChange != 0)
-                UpdateVisibleRowsHeigth();
+                UpdateVisibleRowsHeight();
              
         }
 
-        private void UpdateVisibleRowsHeigth()
+        private void UpdateVisibleRowsHeight()
         {
             ScrollViewer scrollViewer = (ScrollViewer)Template.FindName("PART_ItemsScrollViewer", this);
             this.VisibleRowsHeight = Math.Min(scrollViewer.ExtentHeight, scrollViewer.ViewportHeight);
             
-            FitBackgroundtoVislibleRowsHeight();
+            FitBackgroundToVisibleRowsHeight();
         }
 
-        private void FitBackgroundtoVislibleRowsHeight()
+        private void FitBackgroundToVisibleRowsHeight()
         {
             GridViewBackground gridViewBackground = GetBackGround();
 
@@ -1097,7 +1097,7 @@ namespace Telerik.Windows.Controls.UI
             return null;
         }
 
-        internal double GetMaxAvailableHeigthToExpander(GridViewExpanderRow gridViewExpanderRow)
+        internal double GetMaxAvailableHeightToExpander(GridViewExpanderRow gridViewExpanderRow)
         {
             VirtualizingPanel virtPanel = GetVirtualizingPanel(this);
 

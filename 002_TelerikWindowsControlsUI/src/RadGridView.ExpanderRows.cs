@@ -315,9 +315,9 @@ namespace Telerik.Windows.Controls.UI
             GridViewItemsControl itemsControl = this.GetVisualParent<GridViewItemsControl>();
             if (itemsControl != null)
             {
-                double maxAvailableHeigthToExpander = itemsControl.GetMaxAvailableHeigthToExpander(this);
+                double maxAvailableHeightToExpander = itemsControl.GetMaxAvailableHeightToExpander(this);
 
-                return Math.Max(minExpandedHeight, maxAvailableHeigthToExpander - this.ActualHeight);
+                return Math.Max(minExpandedHeight, maxAvailableHeightToExpander - this.ActualHeight);
             }
             else
             {
