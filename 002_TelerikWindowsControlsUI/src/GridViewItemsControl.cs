@@ -545,8 +545,7 @@ namespace Telerik.Windows.Controls.UI
 
         protected override DependencyObject CreateItem()
         {
-            GridViewRow row = new GridViewRow();
-            return row;
+            return new GridViewRow();
         }
 
         #region ///// Get The Virtual panel /////
@@ -957,7 +956,6 @@ namespace Telerik.Windows.Controls.UI
         protected override void OnPreviewKeyDown(System.Windows.Input.KeyEventArgs e)
         {
             base.OnPreviewKeyDown(e);
-            var mod = Keyboard.Modifiers;
             if (e.Key == Key.Up || e.Key == Key.Down)
             {
                 GridViewItemsControl gridViewItemsControl = e.OriginalSource as GridViewItemsControl ?? (e.OriginalSource as UIElement).GetVisualParent<GridViewItemsControl>();
@@ -1088,10 +1086,10 @@ namespace Telerik.Windows.Controls.UI
                 if (uie is VirtualizingPanel)
                     return (VirtualizingPanel)uie;
 
-                UIElement UIChild = GetVirtualizingPanel(uie);
+                VirtualizingPanel childPanel = GetVirtualizingPanel(uie);
 
-                if (UIChild != null)
-                    return (VirtualizingPanel)UIChild;
+                if (childPanel != null)
+                    return childPanel;
             }
 
             return null;
@@ -1199,8 +1197,7 @@ namespace Telerik.Windows.Controls.UI
 
             if (newItem != null)
             {
-                Record record = Record.CreateRecord(newItem);    
-                newRow.Record = record;
+                newRow.Record = Record.CreateRecord(newItem);
                 newRow.Record.RecordManager = RecordManager; 
                 ((IDataRecord)newRow.Record).DataSourceIndex = -1;
                 
