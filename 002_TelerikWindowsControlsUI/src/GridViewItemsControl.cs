@@ -282,14 +282,14 @@ namespace Telerik.Windows.Controls.UI
             {
                 var scrollViewer = (ScrollViewer)Template.FindName("PART_ItemsScrollViewer", this);
                 if (scrollViewer != null)
-                    scrollViewer.ScrollChanged += new ScrollChangedEventHandler(scrollViewer_ScrollChanged);
+                    scrollViewer.ScrollChanged += new ScrollChangedEventHandler(ScrollViewer_ViewportWidthChanged);
             }
 
             RadGridView gridView = this.GetVisualParent<RadGridView>();
             SetBinding(ShowGroupPanelProperty, DependencyPropertyExtensions.CreateBindingObject(RadGridView.ShowGroupPanelProperty, BindingMode.TwoWay, gridView));
         }
 
-        void scrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        void ScrollViewer_ViewportWidthChanged(object sender, ScrollChangedEventArgs e)
         {
             if (e.ViewportWidthChange != 0) // container size has changed
             {
