@@ -24,7 +24,7 @@ namespace Telerik.Windows.Controls.UI
         internal double expanderIndent;
         internal ColumnWidthConverter ColumnWidthConverter;
 
-        private double StarUnitSizeInPixels;
+        private double starUnitSizeInPixels;
         #region DependencyProperties
         public static readonly DependencyProperty ShowGroupPanelProperty =
             DependencyProperty.Register("ShowGroupPanel", typeof(bool), typeof(GridViewItemsControl),new UIPropertyMetadata(true)); 
@@ -317,12 +317,12 @@ namespace Telerik.Windows.Controls.UI
 
             double starSpacePixels = viewportWidth - fixedColumnsWidth - 20; // Sub scrollbar width
 
-            StarUnitSizeInPixels = starSpacePixels / starsAmount;
+            starUnitSizeInPixels = starSpacePixels / starsAmount;
 
             // Resolve star units (turn 'em into pixels)
             foreach (GridViewColumn column in Columns)
             {
-                column.StarUnitSizeInPixels = StarUnitSizeInPixels;
+                column.StarUnitSizeInPixels = starUnitSizeInPixels;
                 if (column.Width.IsStar)
                 {
                     TriggerColumnWidthDisplay(column);
@@ -716,7 +716,7 @@ namespace Telerik.Windows.Controls.UI
         //Called by HeaderCells to know their star size.
         internal double GetStarSizeInPixels()
         {
-            return this.StarUnitSizeInPixels;
+            return this.starUnitSizeInPixels;
         }        
 
         private void UpdateColumnSortStates()
@@ -849,7 +849,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 if (Columns[i].Width.IsStar)
                 {
-                    occupiedWidth += Columns[i].Width.Value * StarUnitSizeInPixels;
+                    occupiedWidth += Columns[i].Width.Value * starUnitSizeInPixels;
                 }
                 else
                 {
@@ -863,7 +863,7 @@ namespace Telerik.Windows.Controls.UI
 
                 if (Columns[i].Width.IsStar)
                 {
-                    width *= StarUnitSizeInPixels;
+                    width *= starUnitSizeInPixels;
                     starsAmount += Columns[i].Width.Value;
                 }
                 else if (Columns[i].Width.IsAuto)
@@ -905,7 +905,7 @@ namespace Telerik.Windows.Controls.UI
                         Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value + widthGap));
 
                     if (Columns[i].Width.IsStar)
-                        Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value * StarUnitSizeInPixels + widthGap));
+                        Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value * starUnitSizeInPixels + widthGap));
 
                 }
             }
