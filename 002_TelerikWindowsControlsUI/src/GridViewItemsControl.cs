@@ -690,9 +690,9 @@ namespace Telerik.Windows.Controls.UI
                     return;
 
                 UIElement lastChild = panel.Children[panel.Children.Count - 1];
-                double lastChildActualHeight = lastChild.DesiredSize.Height;
-                Point childsTransformOut = lastChild.TransformToAncestor(this).Transform(new Point(0, 0));
-                double whiteSpaceExtent = panel.ActualHeight - (childsTransformOut.Y + 2 * lastChildActualHeight);
+                double lastChildDesiredHeight = lastChild.DesiredSize.Height;
+                Point lastChildPosition = lastChild.TransformToAncestor(this).Transform(new Point(0, 0));
+                double whiteSpaceExtent = panel.ActualHeight - (lastChildPosition.Y + 2 * lastChildDesiredHeight);
                 
                 if (whiteSpaceExtent > 0)
                     Height -= whiteSpaceExtent;
