@@ -140,7 +140,7 @@ namespace Telerik.Windows.Controls.UI
             // target and method, so the handlers added in Loaded are detached.
             if (this.ParentDataControl != null)
             {
-                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged -=
+                this.ParentDataControl.GroupDescriptions.CollectionChanged -=
                    new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
                 INotifyCollectionChanged collection = (INotifyCollectionChanged)this.ParentDataControl.FieldDescriptors; // we could be given a "SynchronizedObservableCollection"
                 collection.CollectionChanged -=
@@ -158,7 +158,7 @@ namespace Telerik.Windows.Controls.UI
             // again, to the grid the control is in now, if it is in one.
             if (!DesignerProperties.GetIsInDesignMode(this) && this.ParentDataControl != null)
             {
-                ((RadObservableCollection<RadGroupDescription>)this.ParentDataControl.GroupDescriptions).CollectionChanged +=
+                this.ParentDataControl.GroupDescriptions.CollectionChanged +=
                     new NotifyCollectionChangedEventHandler(GroupDescriptions_CollectionChanged);
                 // Subscribing through the interface works for any collection type that raises
                 // change notifications, whatever its concrete class.

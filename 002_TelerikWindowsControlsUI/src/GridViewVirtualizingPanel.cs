@@ -390,7 +390,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 if (itemsControlHost.RecordManager.GroupDescriptions != null)
                 {
-                    ((RadObservableCollection<RadGroupDescription>)itemsControlHost.RecordManager.GroupDescriptions).CollectionChanged += new NotifyCollectionChangedEventHandler(this.GroupDescriptions_CollectionChanged);
+                    itemsControlHost.RecordManager.GroupDescriptions.CollectionChanged += new NotifyCollectionChangedEventHandler(this.GroupDescriptions_CollectionChanged);
                 }
                 this.Loaded += new RoutedEventHandler(this.GridViewVirtualizingPanel_Loaded);
             }
