@@ -262,9 +262,7 @@ namespace Telerik.Windows.Controls.UI
         {
             if (currentRecord != null)
             {
-                int index = 0;
-
-                index = this.GetVisualIndex(this.ParentItemsControl.Items, currentRecord, 0).First;
+                int index = this.GetVisualIndex(this.ParentItemsControl.Items, currentRecord, 0).First;
 
                 if (this.itemsPhysicalHeightsCache != null && index < this.itemsPhysicalHeightsCache.Count - 1)
                 {
@@ -289,9 +287,7 @@ namespace Telerik.Windows.Controls.UI
         {
             if (record != null)
             {
-                int index = 0;
-
-                index = this.GetVisualIndex(this.ParentItemsControl.Items, record, 0).First;
+                int index = this.GetVisualIndex(this.ParentItemsControl.Items, record, 0).First;
 
                 if (this.itemsPhysicalHeightsCache != null && index < this.itemsPhysicalHeightsCache.Count)
                 {
@@ -521,7 +517,6 @@ namespace Telerik.Windows.Controls.UI
                 this.RealizeChildren();
             }
 
-            this.viewportWidth = this.ViewportWidth;
             return new Size(availableSize.Width, availableSize.Height);
         }
 
