@@ -268,12 +268,12 @@ namespace Telerik.Windows.Controls.UI
                 {
                     double distance = this.itemsPhysicalHeightsCache[index + 1].Offset - this.itemsPhysicalHeightsCache[this.itemCurrentIndex].Offset;
                     double sum = 0;
-                    double oldVO = 0;
+                    double oldVerticalOffset = 0;
                     while (distance - sum > this.ViewportHeight)
                     {
-                        oldVO = this.VerticalOffset;
+                        oldVerticalOffset = this.VerticalOffset;
                         this.LineDown();
-                        sum += this.VerticalOffset - oldVO;
+                        sum += this.VerticalOffset - oldVerticalOffset;
                     }
                 }
                 while (index < this.itemCurrentIndex && this.itemCurrentIndex > 0)
@@ -333,7 +333,7 @@ namespace Telerik.Windows.Controls.UI
 
                     GroupRecord currentGroup = (GroupRecord)record;
 
-                    Pair<int, bool> rec = new Pair<int, bool>(0, false);
+                    Pair<int, bool> childIndex = new Pair<int, bool>(0, false);
 
                     //If the given record belongs to the current group
                     if (record.Equals(this.GetParentGroupRecord(dataRecord.ParentGroup, currentLevel)))
@@ -344,15 +344,15 @@ namespace Telerik.Windows.Controls.UI
                         {
                             currentGroup.IsExpanded = true;
                         }
-                        rec = this.GetVisualIndex((IList)currentGroup.Records, dataRecord, currentLevel + 1);
-                        index.First += rec.First;
+                        childIndex = this.GetVisualIndex((IList)currentGroup.Records, dataRecord, currentLevel + 1);
+                        index.First += childIndex.First;
                     }
                     else
                     {
                         index.First += VirtualizingPanelBase.GetGroupRecordLogicalHeight(currentGroup);
                     }
 
-                    if (rec.Second)
+                    if (childIndex.Second)
                     {
                         index.Second = true;
                         return index;
