@@ -414,9 +414,9 @@ namespace Telerik.Windows.Controls.UI
         {
             for (int i = 0; i < childRelations.Count; i++)
             {
-                TableDefinition childDefintion = new GridViewTableDefinition();
+                TableDefinition childDefinition = new GridViewTableDefinition();
                 // The child is added to the parent before its relation and data source are set.
-                definition.ChildTableDefinitions.Add(childDefintion);
+                definition.ChildTableDefinitions.Add(childDefinition);
 
                 TableRelation relation = new TableRelation();
                 // Parent and child columns are paired by position, and the relation name is
@@ -428,14 +428,14 @@ namespace Telerik.Windows.Controls.UI
                     relation.Name = childRelations[i].RelationName;
                     relation.FieldNames.Add(new FieldDescriptorNamePair(childRelations[i].ParentColumns[j].ColumnName, childRelations[i].ChildColumns[j].ColumnName));
                 }
-                childDefintion.Relation = relation;
-                childDefintion.DataSource = childRelations[i].ChildTable;
+                childDefinition.Relation = relation;
+                childDefinition.DataSource = childRelations[i].ChildTable;
                 // Raised on the parent once the child's relation and data source are set, but
                 // before the child's own children exist.
-                definition.OnTableDefinitionCreated(new TableDefinitionCreatedEventArgs(childDefintion));
+                definition.OnTableDefinitionCreated(new TableDefinitionCreatedEventArgs(childDefinition));
 
                 if (!tablesOnPath.Contains(childRelations[i].ChildTable))
-                    BuildChildDataSetDefinitions(childDefintion, childRelations[i].ChildTable.ChildRelations, new List<DataTable>(tablesOnPath) { childRelations[i].ChildTable });
+                    BuildChildDataSetDefinitions(childDefinition, childRelations[i].ChildTable.ChildRelations, new List<DataTable>(tablesOnPath) { childRelations[i].ChildTable });
             }
         }
 
