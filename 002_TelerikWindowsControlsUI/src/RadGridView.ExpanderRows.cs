@@ -222,19 +222,19 @@ namespace Telerik.Windows.Controls.UI
         /// </summary>
         internal override void LazyLoadContents()
         {
-            var expander = (ContentPresenter)this.GetChildByName("ExpandSite");
-            if (expander == null)
+            var expandSite = (ContentPresenter)this.GetChildByName("ExpandSite");
+            if (expandSite == null)
                 return;
             if (this.ChildTableDefinitions == null)
                 return;
-            if (expander.Content == null)
+            if (expandSite.Content == null)
             {
                 RecordManager recordManager = this.ChildRecordManagers[0];
-                ChildDataControlsPresenter dataControl = new ChildDataControlsPresenter();
-                dataControl.ParentRow = this;
-                dataControl.DataContext = this.ChildRecordManagers;
-                dataControl.HierarchyLevel = this.GetLevelInHierarchy();
-                expander.Content = dataControl;
+                ChildDataControlsPresenter childPresenter = new ChildDataControlsPresenter();
+                childPresenter.ParentRow = this;
+                childPresenter.DataContext = this.ChildRecordManagers;
+                childPresenter.HierarchyLevel = this.GetLevelInHierarchy();
+                expandSite.Content = childPresenter;
             }
 
             base.LazyLoadContents();
