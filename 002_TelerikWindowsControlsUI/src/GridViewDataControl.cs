@@ -201,12 +201,12 @@ namespace Telerik.Windows.Controls.UI
 
             if (view != null && control.CurrentRecord != null)
             {
-                object record = ((DataRecord)control.CurrentRecord).Data;
-                if (!control.RecordManager.DataItemsEqual(view.CurrentItem, record))
+                object dataItem = ((DataRecord)control.CurrentRecord).Data;
+                if (!control.RecordManager.DataItemsEqual(view.CurrentItem, dataItem))
                 {
                     for (int i = 0; i < view.Count; i++)
                     {
-                        if (control.RecordManager.DataItemsEqual(view.GetItemAt(i), record))
+                        if (control.RecordManager.DataItemsEqual(view.GetItemAt(i), dataItem))
                         {
                             int index = view.IndexOf(view.GetItemAt(i));
                             if (index > -1)
