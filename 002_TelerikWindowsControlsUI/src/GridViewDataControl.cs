@@ -373,7 +373,7 @@ namespace Telerik.Windows.Controls.UI
                         this.RecordManager.GroupDescriptions.Remove(groupDescription);
                         if (insertionIndex.HasValue && insertionIndex > i)
                         {
-                            insertionIndex = insertionIndex != null ? insertionIndex - 1 : (int?)null;
+                            insertionIndex = insertionIndex - 1;
                         }
                         // shift the requested index so items are positioned correctly
                         break;
