@@ -201,12 +201,12 @@ namespace Telerik.Windows.Controls.UI
 
             if (view != null && control.CurrentRecord != null)
             {
-                object record = ((DataRecord)control.CurrentRecord).Data;
-                if (!control.RecordManager.DataItemsEqual(view.CurrentItem, record))
+                object dataItem = ((DataRecord)control.CurrentRecord).Data;
+                if (!control.RecordManager.DataItemsEqual(view.CurrentItem, dataItem))
                 {
                     for (int i = 0; i < view.Count; i++)
                     {
-                        if (control.RecordManager.DataItemsEqual(view.GetItemAt(i), record))
+                        if (control.RecordManager.DataItemsEqual(view.GetItemAt(i), dataItem))
                         {
                             int index = view.IndexOf(view.GetItemAt(i));
                             if (index > -1)
@@ -373,7 +373,7 @@ namespace Telerik.Windows.Controls.UI
                         this.RecordManager.GroupDescriptions.Remove(groupDescription);
                         if (insertionIndex.HasValue && insertionIndex > i)
                         {
-                            insertionIndex = insertionIndex != null ? insertionIndex - 1 : (int?)null;
+                            insertionIndex = insertionIndex - 1;
                         }
                         // shift the requested index so items are positioned correctly
                         break;

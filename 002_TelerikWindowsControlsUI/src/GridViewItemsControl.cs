@@ -24,7 +24,7 @@ namespace Telerik.Windows.Controls.UI
         internal double expanderIndent;
         internal ColumnWidthConverter ColumnWidthConverter;
 
-        private double StarUnitSizeInPixels;
+        private double starUnitSizeInPixels;
         #region DependencyProperties
         public static readonly DependencyProperty ShowGroupPanelProperty =
             DependencyProperty.Register("ShowGroupPanel", typeof(bool), typeof(GridViewItemsControl),new UIPropertyMetadata(true)); 
@@ -282,14 +282,14 @@ namespace Telerik.Windows.Controls.UI
             {
                 var scrollViewer = (ScrollViewer)Template.FindName("PART_ItemsScrollViewer", this);
                 if (scrollViewer != null)
-                    scrollViewer.ScrollChanged += new ScrollChangedEventHandler(scrollViewer_ScrollChanged);
+                    scrollViewer.ScrollChanged += new ScrollChangedEventHandler(ScrollViewer_ViewportWidthChanged);
             }
 
             RadGridView gridView = this.GetVisualParent<RadGridView>();
             SetBinding(ShowGroupPanelProperty, DependencyPropertyExtensions.CreateBindingObject(RadGridView.ShowGroupPanelProperty, BindingMode.TwoWay, gridView));
         }
 
-        void scrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        void ScrollViewer_ViewportWidthChanged(object sender, ScrollChangedEventArgs e)
         {
             if (e.ViewportWidthChange != 0) // container size has changed
             {
@@ -317,12 +317,12 @@ namespace Telerik.Windows.Controls.UI
 
             double starSpacePixels = viewportWidth - fixedColumnsWidth - 20; // Sub scrollbar width
 
-            StarUnitSizeInPixels = starSpacePixels / starsAmount;
+            starUnitSizeInPixels = starSpacePixels / starsAmount;
 
             // Resolve star units (turn 'em into pixels)
             foreach (GridViewColumn column in Columns)
             {
-                column.StarUnitSizeInPixels = StarUnitSizeInPixels;
+                column.StarUnitSizeInPixels = starUnitSizeInPixels;
                 if (column.Width.IsStar)
                 {
                     TriggerColumnWidthDisplay(column);
@@ -545,8 +545,7 @@ namespace Telerik.Windows.Controls.UI
 
         protected override DependencyObject CreateItem()
         {
-            GridViewRow row = new GridViewRow();
-            return row;
+            return new GridViewRow();
         }
 
         #region ///// Get The Virtual panel /////
@@ -691,9 +690,9 @@ namespace Telerik.Windows.Controls.UI
                     return;
 
                 UIElement lastChild = panel.Children[panel.Children.Count - 1];
-                double lastChildActualHeight = lastChild.DesiredSize.Height;
-                Point childsTransformOut = lastChild.TransformToAncestor(this).Transform(new Point(0, 0));
-                double whiteSpaceExtent = panel.ActualHeight - (childsTransformOut.Y + 2 * lastChildActualHeight);
+                double lastChildDesiredHeight = lastChild.DesiredSize.Height;
+                Point lastChildPosition = lastChild.TransformToAncestor(this).Transform(new Point(0, 0));
+                double whiteSpaceExtent = panel.ActualHeight - (lastChildPosition.Y + 2 * lastChildDesiredHeight);
                 
                 if (whiteSpaceExtent > 0)
                     Height -= whiteSpaceExtent;
@@ -717,7 +716,7 @@ namespace Telerik.Windows.Controls.UI
         //Called by HeaderCells to know their star size.
         internal double GetStarSizeInPixels()
         {
-            return this.StarUnitSizeInPixels;
+            return this.starUnitSizeInPixels;
         }        
 
         private void UpdateColumnSortStates()
@@ -850,7 +849,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 if (Columns[i].Width.IsStar)
                 {
-                    occupiedWidth += Columns[i].Width.Value * StarUnitSizeInPixels;
+                    occupiedWidth += Columns[i].Width.Value * starUnitSizeInPixels;
                 }
                 else
                 {
@@ -864,7 +863,7 @@ namespace Telerik.Windows.Controls.UI
 
                 if (Columns[i].Width.IsStar)
                 {
-                    width *= StarUnitSizeInPixels;
+                    width *= starUnitSizeInPixels;
                     starsAmount += Columns[i].Width.Value;
                 }
                 else if (Columns[i].Width.IsAuto)
@@ -906,7 +905,7 @@ namespace Telerik.Windows.Controls.UI
                         Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value + widthGap));
 
                     if (Columns[i].Width.IsStar)
-                        Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value * StarUnitSizeInPixels + widthGap));
+                        Columns[i].Width = new GridLength(Math.Max(0, Columns[i].Width.Value * starUnitSizeInPixels + widthGap));
 
                 }
             }
@@ -957,7 +956,6 @@ namespace Telerik.Windows.Controls.UI
         protected override void OnPreviewKeyDown(System.Windows.Input.KeyEventArgs e)
         {
             base.OnPreviewKeyDown(e);
-            var mod = Keyboard.Modifiers;
             if (e.Key == Key.Up || e.Key == Key.Down)
             {
                 GridViewItemsControl gridViewItemsControl = e.OriginalSource as GridViewItemsControl ?? (e.OriginalSource as UIElement).GetVisualParent<GridViewItemsControl>();
@@ -1028,19 +1026,19 @@ namespace Telerik.Windows.Controls.UI
                 UpdateHorizontalOffset(((ScrollViewer)sender).HorizontalOffset);
 
             if(e.ViewportHeightChange != 0 || e.ExtentHeightChange != 0)
-                UpdateVisibleRowsHeigth();
+                UpdateVisibleRowsHeight();
              
         }
 
-        private void UpdateVisibleRowsHeigth()
+        private void UpdateVisibleRowsHeight()
         {
             ScrollViewer scrollViewer = (ScrollViewer)Template.FindName("PART_ItemsScrollViewer", this);
             this.VisibleRowsHeight = Math.Min(scrollViewer.ExtentHeight, scrollViewer.ViewportHeight);
             
-            FitBackgroundtoVislibleRowsHeight();
+            FitBackgroundToVisibleRowsHeight();
         }
 
-        private void FitBackgroundtoVislibleRowsHeight()
+        private void FitBackgroundToVisibleRowsHeight()
         {
             GridViewBackground gridViewBackground = GetBackGround();
 
@@ -1088,16 +1086,16 @@ namespace Telerik.Windows.Controls.UI
                 if (uie is VirtualizingPanel)
                     return (VirtualizingPanel)uie;
 
-                UIElement UIChild = GetVirtualizingPanel(uie);
+                VirtualizingPanel childPanel = GetVirtualizingPanel(uie);
 
-                if (UIChild != null)
-                    return (VirtualizingPanel)UIChild;
+                if (childPanel != null)
+                    return childPanel;
             }
 
             return null;
         }
 
-        internal double GetMaxAvailableHeigthToExpander(GridViewExpanderRow gridViewExpanderRow)
+        internal double GetMaxAvailableHeightToExpander(GridViewExpanderRow gridViewExpanderRow)
         {
             VirtualizingPanel virtPanel = GetVirtualizingPanel(this);
 
@@ -1199,8 +1197,7 @@ namespace Telerik.Windows.Controls.UI
 
             if (newItem != null)
             {
-                Record record = Record.CreateRecord(newItem);    
-                newRow.Record = record;
+                newRow.Record = Record.CreateRecord(newItem);
                 newRow.Record.RecordManager = RecordManager; 
                 ((IDataRecord)newRow.Record).DataSourceIndex = -1;
                 

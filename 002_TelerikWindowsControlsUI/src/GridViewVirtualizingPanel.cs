@@ -28,7 +28,7 @@ namespace Telerik.Windows.Controls.UI
 
         internal double standardGridViewRowHeight;
         internal double standardGridViewExpanderRowHeight;
-        internal double standartGridViewGroupRowHeight;
+        internal double standardGridViewGroupRowHeight;
 
         //Holds pairs with physical to logical heights
         internal List<PhysicalToLogicalHeight> itemsPhysicalHeightsCache;
@@ -262,20 +262,18 @@ namespace Telerik.Windows.Controls.UI
         {
             if (currentRecord != null)
             {
-                int index = 0;
-
-                index = this.GetVisualIndex(this.ParentItemsControl.Items, currentRecord, 0).First;
+                int index = this.GetVisualIndex(this.ParentItemsControl.Items, currentRecord, 0).First;
 
                 if (this.itemsPhysicalHeightsCache != null && index < this.itemsPhysicalHeightsCache.Count - 1)
                 {
                     double distance = this.itemsPhysicalHeightsCache[index + 1].Offset - this.itemsPhysicalHeightsCache[this.itemCurrentIndex].Offset;
                     double sum = 0;
-                    double oldVO = 0;
+                    double oldVerticalOffset = 0;
                     while (distance - sum > this.ViewportHeight)
                     {
-                        oldVO = this.VerticalOffset;
+                        oldVerticalOffset = this.VerticalOffset;
                         this.LineDown();
-                        sum += this.VerticalOffset - oldVO;
+                        sum += this.VerticalOffset - oldVerticalOffset;
                     }
                 }
                 while (index < this.itemCurrentIndex && this.itemCurrentIndex > 0)
@@ -289,9 +287,7 @@ namespace Telerik.Windows.Controls.UI
         {
             if (record != null)
             {
-                int index = 0;
-
-                index = this.GetVisualIndex(this.ParentItemsControl.Items, record, 0).First;
+                int index = this.GetVisualIndex(this.ParentItemsControl.Items, record, 0).First;
 
                 if (this.itemsPhysicalHeightsCache != null && index < this.itemsPhysicalHeightsCache.Count)
                 {
@@ -337,7 +333,7 @@ namespace Telerik.Windows.Controls.UI
 
                     GroupRecord currentGroup = (GroupRecord)record;
 
-                    Pair<int, bool> rec = new Pair<int, bool>(0, false);
+                    Pair<int, bool> childIndex = new Pair<int, bool>(0, false);
 
                     //If the given record belongs to the current group
                     if (record.Equals(this.GetParentGroupRecord(dataRecord.ParentGroup, currentLevel)))
@@ -348,15 +344,15 @@ namespace Telerik.Windows.Controls.UI
                         {
                             currentGroup.IsExpanded = true;
                         }
-                        rec = this.GetVisualIndex((IList)currentGroup.Records, dataRecord, currentLevel + 1);
-                        index.First += rec.First;
+                        childIndex = this.GetVisualIndex((IList)currentGroup.Records, dataRecord, currentLevel + 1);
+                        index.First += childIndex.First;
                     }
                     else
                     {
                         index.First += VirtualizingPanelBase.GetGroupRecordLogicalHeight(currentGroup);
                     }
 
-                    if (rec.Second)
+                    if (childIndex.Second)
                     {
                         index.Second = true;
                         return index;
@@ -390,7 +386,7 @@ namespace Telerik.Windows.Controls.UI
             {
                 if (itemsControlHost.RecordManager.GroupDescriptions != null)
                 {
-                    ((RadObservableCollection<RadGroupDescription>)itemsControlHost.RecordManager.GroupDescriptions).CollectionChanged += new NotifyCollectionChangedEventHandler(this.GroupDescriptions_CollectionChanged);
+                    itemsControlHost.RecordManager.GroupDescriptions.CollectionChanged += new NotifyCollectionChangedEventHandler(this.GroupDescriptions_CollectionChanged);
                 }
                 this.Loaded += new RoutedEventHandler(this.GridViewVirtualizingPanel_Loaded);
             }
@@ -521,7 +517,6 @@ namespace Telerik.Windows.Controls.UI
                 this.RealizeChildren();
             }
 
-            this.viewportWidth = this.ViewportWidth;
             return new Size(availableSize.Width, availableSize.Height);
         }
 
@@ -619,7 +614,7 @@ namespace Telerik.Windows.Controls.UI
                 if (this.itemsPhysicalHeightsCache != null && this.itemsPhysicalHeightsCache.Count > 0)
                 {
                     double lastRowHeight = Math.Max(this.standardGridViewExpanderRowHeight, this.standardGridViewRowHeight);
-                    lastRowHeight = Math.Max(lastRowHeight, this.standartGridViewGroupRowHeight);
+                    lastRowHeight = Math.Max(lastRowHeight, this.standardGridViewGroupRowHeight);
 
                     this.ExtentHeight = this.itemsPhysicalHeightsCache[this.itemsPhysicalHeightsCache.Count - 1].Offset + lastRowHeight;
                 }
@@ -646,7 +641,7 @@ namespace Telerik.Windows.Controls.UI
 
         private List<PhysicalToLogicalHeight> CreateItemsPhysicalHeightsCache(IList rows, double beginOffset, int groupIndex, int firstIndexInGroup)
         {
-            double groupRowHeight = this.standartGridViewGroupRowHeight == 0 ? DummyHeight : this.standartGridViewGroupRowHeight;
+            double groupRowHeight = this.standardGridViewGroupRowHeight == 0 ? DummyHeight : this.standardGridViewGroupRowHeight;
             double expanderRowHeight = this.standardGridViewExpanderRowHeight == 0 ? DummyHeight : this.standardGridViewExpanderRowHeight;
             double rowHeight = this.standardGridViewRowHeight == 0 ? DummyHeight : this.standardGridViewRowHeight;
 
