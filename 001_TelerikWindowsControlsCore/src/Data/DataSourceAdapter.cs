@@ -126,9 +126,18 @@ namespace Telerik.Windows.Controls.Core.Data
             }
         }
 
+        // A view's changes carry its own indexes, while the records follow its source collection;
+        // the view is heard only when its source doesn't notify.
+        private INotifyCollectionChanged GetChangingCollection()
+        {
+            var view = this.DataSource as ICollectionView;
+            var sourceCollection = view != null ? view.SourceCollection as INotifyCollectionChanged : null;
+            return sourceCollection ?? this.DataSource as INotifyCollectionChanged;
+        }
+
         internal void SubscribeToEvents(RecordManager recordManager)
         {
-            var data = this.DataSource as INotifyCollectionChanged;
+            var data = this.GetChangingCollection();
 
             if (data != null)
             {
@@ -162,7 +171,7 @@ namespace Telerik.Windows.Controls.Core.Data
 
         internal void UnsubscribeFromEvents(RecordManager recordManager)
         {
-            var data = this.DataSource as INotifyCollectionChanged;
+            var data = this.GetChangingCollection();
 
             if (data != null)
             {
